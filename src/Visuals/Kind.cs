@@ -1,0 +1,13 @@
+namespace MildMayhem.Visuals
+{
+    /// <summary>
+    /// Members take integer values by position, so inserting one mid-list shifts every later value.
+    /// </summary>
+    public enum Kind
+    {
+        Dot, Puff, Star, Cannonball, Coin, Duck, Meteor, Candy, Peel, Drop,
+        Flame, Bolt, Ring, Boomerang, Meeseeks, Sword, Crescent, PokeBall, Critter, Portal, Hole,
+        Bee, Seven, Cherry, Lemon, Panel, Snowball, Cow, Clock, Clover, Lighter,
+        Fly, Bomb, Pizza, Campfire, Spike, Die, Bird, Trap, Bear, Anvil, Axe, Crate, Sentry, Rocket, Miku
+    }
+}
