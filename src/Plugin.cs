@@ -42,6 +42,12 @@ namespace MildMayhem
         internal static bool EqualizeAll = true;
         internal static float SoundVolume = 0.35f;
 
+        /// <summary>
+        /// Plays cards with several art frames as an animation. Unlike the flags above it has no
+        /// config entry.
+        /// </summary>
+        internal static bool AnimatedArt = true;
+
         internal const int CardCount = 100;
 
         private static ConfigEntry<bool> effectsEntry;

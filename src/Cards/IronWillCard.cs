@@ -36,7 +36,7 @@ namespace MildMayhem.Cards
         public override void OnAddCard(Player player, Gun gun, GunAmmo gunAmmo, CharacterData data, HealthHandler health, Gravity gravity, Block block, CharacterStatModifiers characterStats)
         {
             Sfx.Cue("iron_will", player.transform.position, 0.5f, 1f, 0f);
-            MayhemEffect.Apply<IronWillEffect>(player, gun, gunAmmo, data, block);
+            MayhemEffect.Apply<MmIronWillEffect>(player, gun, gunAmmo, data, block);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace MildMayhem.Cards
         public override void OnAddCard(Player player, Gun gun, GunAmmo gunAmmo, CharacterData data, HealthHandler health, Gravity gravity, Block block, CharacterStatModifiers characterStats)
         {
             Sfx.Cue("leech_fang", player.transform.position, 0.5f, 1f, 0f);
-            MayhemEffect.Apply<LeechFangEffect>(player, gun, gunAmmo, data, block);
+            MayhemEffect.Apply<MmLeechFangEffect>(player, gun, gunAmmo, data, block);
         }
     }
 }

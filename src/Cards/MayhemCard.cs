@@ -1,8 +1,13 @@
+using MildMayhem.Art;
 using UnboundLib.Cards;
 using UnityEngine;
 
 namespace MildMayhem.Cards
 {
+    /// <summary>
+    /// The order runs from mildest to wildest. Each tier maps to a rarity name and a default pick
+    /// chance below.
+    /// </summary>
     public enum Tier { Mild, Wild, Mayhem }
 
     /// <summary>
@@ -34,11 +39,18 @@ namespace MildMayhem.Cards
         protected virtual string ArtName => null;
 
         /// <summary>
-        /// With no ArtName, an empty object with a RectTransform stands in as the art. Either way,
-        /// DontDestroyOnLoad keeps the object alive across scene loads.
+        /// With no ArtName, the card's frames come from CardArt; art is loaded per Id, so each Id
+        /// must match its frame file names. When there are none, an empty object with a
+        /// RectTransform stands in as the art. DontDestroyOnLoad keeps the ArtName art and the empty
+        /// object alive across scene loads; CardArt objects already live under its own holder.
         /// </summary>
         protected override GameObject GetCardArt()
         {
+            if (ArtName == null)
+            {
+                var frames = CardArt.Get(Id);
+                if (frames != null) return frames;
+            }
             var source = ArtName != null
                 ? Visuals.ImageBank.CardArt(ArtName)
                 : new GameObject("mm_noart", typeof(RectTransform));
@@ -58,12 +70,13 @@ namespace MildMayhem.Cards
 
         public override string GetModName() => "MILD";
 
-        protected static CardInfoStat Stat(bool positive, string name, string amount)
+        protected static CardInfoStat Stat(bool isPositive, string effect, string amount)
         {
+            // notAssigned keeps the free-text amount string as the value shown on the card.
             return new CardInfoStat
             {
-                positive = positive,
-                stat = name,
+                positive = isPositive,
+                stat = effect,
                 amount = amount,
                 simepleAmount = CardInfoStat.SimpleAmount.notAssigned
             };

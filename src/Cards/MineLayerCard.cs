@@ -8,6 +8,10 @@ namespace MildMayhem.Cards
         protected override string Title => "Mine Layer";
         protected override string Desc => "Blocking drops a mine at your feet. It arms after a moment and blows up when an enemy walks close.";
         protected override Tier Level => Tier.Wild;
+        /// <summary>
+        /// Shares FirepowerYellow with Rubber Duck Rampage, Slot Machine, Lightning Rod and
+        /// Campfire, so these cards look alike in colour.
+        /// </summary>
         protected override CardThemeColor.CardThemeColorType Theme => CardThemeColor.CardThemeColorType.FirepowerYellow;
         protected override CardInfoStat[] StatList => new[] { Stat(true, "Mine damage", "24%"), Stat(true, "Mines at once", "3") };
         /// <summary>

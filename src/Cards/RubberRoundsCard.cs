@@ -38,7 +38,7 @@ namespace MildMayhem.Cards
         public override void OnAddCard(Player player, Gun gun, GunAmmo gunAmmo, CharacterData data, HealthHandler health, Gravity gravity, Block block, CharacterStatModifiers characterStats)
         {
             Sfx.Cue("rubber_rounds", player.transform.position, 0.5f, 1f, 0f);
-            MayhemEffect.Apply<RubberRoundsEffect>(player, gun, gunAmmo, data, block);
+            MayhemEffect.Apply<MmRubberRoundsEffect>(player, gun, gunAmmo, data, block);
         }
     }
 }

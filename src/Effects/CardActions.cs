@@ -70,7 +70,7 @@ namespace MildMayhem.Effects
             s.owner = owner;
             s.gun = go.transform;
             Visuals.Vfx.Ring(pos, new Color(1f, 0.8f, 0.3f, 0.8f), 3f, 0.3f);
-            Visuals.Sfx.Cue("sentry_gun", pos, vol: 0.5f);
+            Visuals.Sfx.Cue("sentry_gun", pos, volume: 0.5f);
         }
 
         private void Update()
@@ -124,7 +124,7 @@ namespace MildMayhem.Effects
                     1.5f, 275);
                 if (o.orbs[i] != null) o.orbs[i].transform.SetParent(go.transform, true);
             }
-            Visuals.Sfx.Cue("fire_orbit", owner.transform.position, vol: 0.5f);
+            Visuals.Sfx.Cue("fire_orbit", owner.transform.position, volume: 0.5f);
         }
 
         private void Update()
@@ -174,7 +174,7 @@ namespace MildMayhem.Effects
             Player me = owner;
             // The heal runs only on the owner's machine, whichever machine sees the bat hit.
             b.OnHitPlayer = delegate (Player victim) { if (GameApi.IsMine(me)) GameApi.HealPct(me, 24f); };
-            Visuals.Sfx.Cue("vampire_bat", o, vol: 0.5f);
+            Visuals.Sfx.Cue("vampire_bat", o, volume: 0.5f);
         }
     }
 }

@@ -1,15 +1,20 @@
 namespace MildMayhem.Effects
 {
     /// <summary>
-    /// One value per reroll card, passed to CardRerolls.Queue.
+    /// One value per reroll card, passed to CardRerolls.Queue. TakeEverythingCard queues through
+    /// QueueTakeAll instead of passing TakeAll here.
     /// </summary>
     public enum RerollKind
     {
         Tableflip,
         D100,
-        Pirate
+        Pirate,
+        TakeAll
     }
 
+    /// <summary>
+    /// Separate from card colour. MayhemCard.Theme uses CardThemeColorType, not this enum.
+    /// </summary>
     internal enum Theme
     {
         Sky,

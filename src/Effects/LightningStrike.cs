@@ -76,7 +76,7 @@ namespace MildMayhem.Effects
             // Payload is "mode,offset,cue". Invariant culture keeps the decimal point from
             // clashing with the comma separator, and the offset is sent to two decimals, so 1.234
             // travels as "1.23".
-            Net.Event(Net.Call.Strike, owner, target, 0, ((int)mode).ToString() + "," + offsetX.ToString("0.##", CultureInfo.InvariantCulture) + "," + cue);
+            Net.Event(Net.EvStrike, owner, target, 0, ((int)mode).ToString() + "," + offsetX.ToString("0.##", CultureInfo.InvariantCulture) + "," + cue);
         }
 
         private void Update()
@@ -212,8 +212,8 @@ namespace MildMayhem.Effects
             { Theme.Explosive, new[] { "air strike", "rocket launcher", "last gift", "sky is falling", "cow from above", "ticking time bomb", "firework", "traps", "singularity", "mine layer", "explosive", "bomb", "implode" } },
             { Theme.Swarm, new[] { "sentry gun", "vampire bat", "freddy", "bee swarm", "meeseeks", "poke ball", "rubber duck", "pinata", "swarm", "homing", "drone" } },
             { Theme.Fire, new[] { "fire orbit", "sun beam", "lighter", "campfire", "brimstone", "fire", "flame", "burn", "napalm" } },
-            { Theme.Luck, new[] { "blackjack", "monopoly", "durak", "coin flip", "clover", "slot machine", "d100", "pirate", "luck", "dice", "gambl" } },
-            { Theme.Mobility, new[] { "marathon runner", "bunny hop", "featherweight", "energy drink", "banana", "running start", "jump", "teleport", "float", "fast" } },
+            { Theme.Luck, new[] { "blackjack", "monopoly", "durak", "coin flip", "clover", "slot machine", "dead man", "d100", "pirate", "luck", "dice", "gambl" } },
+            { Theme.Mobility, new[] { "marathon runner", "bunny hop", "featherweight", "energy drink", "banana", "moon boots", "running start", "jump", "teleport", "float", "fast" } },
             { Theme.Guard, new[] { "second wind", "smoke screen", "time bubble", "thick skin", "anchor", "pocket watch", "packed lunch", "medic drop", "grudge", "panic button", "bullet eater", "time bubble", "campfire", "master sword", "nova block", "last stand", "iron will", "tank", "defender", "shield", "huge", "pristine" } },
             { Theme.Multishot, new[] { "hatsune miku", "triple tap", "spiral burst", "cluster shot", "shrapnel", "sneezing fit", "party popper", "echo chamber", "buckshot", "burst", "barrage", "twin", "shotgun" } },
         };

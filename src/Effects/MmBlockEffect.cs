@@ -127,7 +127,7 @@ namespace MildMayhem.Effects
         {
             if (Dead) return;
             Vector3 p = Owner.transform.position;
-            Visuals.Sfx.Cue(SoundId, p, vol: 0.35f);
+            Visuals.Sfx.Cue(SoundId, p, volume: 0.35f);
             Fx.Pop(p + Vector3.up * 1.6f, Word, Tint);
             Visuals.Vfx.Ring(p, Tint, 5f, 0.45f);
             switch (Pattern)

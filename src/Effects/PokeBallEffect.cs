@@ -41,7 +41,7 @@ namespace MildMayhem.Effects
             // count.
             int type = rnd.Next(4);
             var bolt = Bolt.Spawn(Owner, from, vel, 8f, 1.5f,
-                Visuals.Kind.PokeBall, Color.white, 1.1f, 10f, 1f, 0.35f);
+                Visuals.Kind.PokeBall, Color.white, 1.1f, 10f, 1f, 0.35f, 0f, 0f, false, 0f);
             bolt.gameObject.AddComponent<Visuals.SkinFx>().Spin = 720f;
             // Locals are captured so the landing callback uses the values from throw time.
             Player owner = Owner; CharacterData data = Data;

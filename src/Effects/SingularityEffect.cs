@@ -21,7 +21,7 @@ namespace MildMayhem.Effects
             Vector2 aim = Pipeline.Aim;
             // Locals pin the owner and pipeline at fire time for the finish callback.
             Player owner = Owner; ShotPipeline pipe = Pipeline;
-            Bolt b = Bolt.Spawn(Owner, Pipeline.Muzzle, aim * 14f, 0f, 1.10f, Kind.Hole, Color.white, 1.4f, 0f, 1.2f, 0.2f);
+            Bolt b = Bolt.Spawn(Owner, Pipeline.Muzzle, aim * 14f, 0f, 1.10f, Kind.Hole, Color.white, 1.4f, 0f, 1.2f, 0.2f, 0f, 0f, false, 0f);
             b.gameObject.AddComponent<SkinFx>().Spin = 360f;
             b.OnFinish = p => BlackHole.Create(owner, pipe, p);
         }

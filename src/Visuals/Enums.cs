@@ -44,7 +44,14 @@ namespace MildMayhem.Visuals
         Spike,
         Die,
         Bird,
-        Trap
+        Trap,
+        Bear,
+        Anvil,
+        Axe,
+        Crate,
+        Sentry,
+        Rocket,
+        Miku
     }
 
     /// <summary>
