@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BepInEx.Logging;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test is a new game, played by the example's host part over the plugin that the loader
+/// made once for the whole run, as in the game.
+/// </summary>
+public abstract class GameTest
+{
+    public static readonly string ConfigDir = Path.Combine(Path.GetTempPath(), "mildmayhem-tests-" + Environment.ProcessId, "config");
+    protected static readonly List<string> Log = new List<string>();
+
+    static GameTest()
+    {
+        ManualLogSource.Logged += line => { lock (Log) { Log.Add(line); } };
+        Match.Load(ConfigDir);
+    }
+
+    protected readonly Match Game;
+    protected Player P0 => Game.Players[0];
+    protected Player P1 => Game.Players[1];
+
+    protected GameTest()
+    {
+        Photon.Pun.PhotonNetwork.InRoom = false;
+        Game = new Match();
+        lock (Log) { Log.Clear(); }
+    }
+
+    /// <summary>The pick of one or more cards by their titles, then PickEnd, RoundStart and BattleStart.</summary>
+    protected void Fight(Player p, params string[] cards)
+    {
+        Match.Hook("PickStart");
+        foreach (var c in cards) { Match.Pick(p, Card(c)); }
+        Match.Hook("PickEnd");
+        Match.Hook("RoundStart");
+        Match.Hook("BattleStart");
+    }
+
+    protected static CardInfo Card(string name) => Match.Find(name) ?? throw new ArgumentException("no card " + name);
+
+    protected static void Run(float seconds) => FrameLoop.RunSeconds(seconds, Match.Frame);
+
+    /// <summary>Aims p at the other player and fires once, then steps a frame.</summary>
+    protected void Fire(Player p)
+    {
+        Player other = p == P0 ? P1 : P0;
+        p.data.aimDirection = (other.transform.position - p.transform.position).normalized;
+        Gun(p).Attack();
+        FrameLoop.Step(Match.Frame);
+    }
+
+    protected static Gun Gun(Player p) => p.GetComponentInChildren<Gun>();
+    protected static GunAmmo Ammo(Player p) => p.GetComponentInChildren<GunAmmo>();
+    protected static Block Block(Player p) => p.GetComponentInChildren<Block>(true);
+
+    protected static bool Logged(string part) { lock (Log) { return Log.Any(l => l.Contains(part)); } }
+}
