@@ -58,8 +58,16 @@ public sealed class Match
 
     private static string Key(string s) => new string(s.Where(char.IsLetterOrDigit).ToArray()).ToLowerInvariant();
 
-    /// <summary>The pick: the card's stats applied to the player and its OnAddCard called.</summary>
-    public static void Pick(Player player, CardInfo card) => card.GetComponent<ApplyCardStats>().Pick(player);
+    /// <summary>The pick: the card on offer among others (CardChoice.spawnedCards, seeded by the player's view id and hand),
+    /// its stats applied to the player and its OnAddCard called, then the offer cleared.</summary>
+    public static void Pick(Player player, CardInfo card)
+    {
+        var offer = CardChoice.instance;
+        offer.Offer(5, new System.Random(player.data.view.ViewID * 31 + player.data.currentCards.Count));
+        if (!offer.spawnedCards.Contains(card.gameObject)) { offer.spawnedCards[0] = card.gameObject; }
+        card.GetComponent<ApplyCardStats>().Pick(player);
+        offer.Clear();
+    }
 
     /// <summary>One round: the pick phase with the given hands, then a battle of the given length.</summary>
     public void Round(IList<CardInfo>[] hands, float seconds)
