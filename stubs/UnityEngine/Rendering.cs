@@ -160,6 +160,9 @@ namespace UnityEngine
 
     public sealed class TextMesh : Component
     {
+        // As in the engine, a TextMesh brings the MeshRenderer that draws it.
+        internal override void OnAttached() { if (gameObject.GetComponent<MeshRenderer>() == null) gameObject.AddComponent<MeshRenderer>(); }
+
         public string text { get; set; }
         public Font font { get; set; }
         public int fontSize { get; set; }
