@@ -1,6 +1,7 @@
 using System.Linq;
 using MildMayhem;
 using MildMayhem.Cards;
+using MildMayhem.Effects;
 using RarityLib.Utils;
 using UnboundLib;
 using Xunit;
@@ -34,8 +35,14 @@ public class StartTests : GameTest
     public void EveryHookRunsWithoutErrorOnAGame()
     {
         Game.Round(new[] { new[] { Card("Coin Flip") }, new[] { Card("Brimstone") } }, 3f);
-        Assert.True(Logged("Battle start hook fired"));
-        lock (Log) { Assert.Equal(2, Log.Count(l => l.Contains("Battle end hook fired"))); }
+        Assert.False(MayhemEffect.BattleActive);
+        int fights = MayhemEffect.Fight;
+        Match.Hook("BattleStart");
+        Assert.True(MayhemEffect.BattleActive);
+        Assert.Equal(fights + 1, MayhemEffect.Fight);
+        Match.Hook("PointEnd");
+        Assert.False(MayhemEffect.BattleActive);
         Assert.False(Logged("[Error"));
+        Assert.False(Logged("[Warning"));
     }
 }

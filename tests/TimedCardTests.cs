@@ -9,15 +9,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Cards that act on a battle timer, and the network events and RPCs that carry their results.</summary>
-public class TimedCardTests : GameTest, IDisposable
+public class TimedCardTests : GameTest
 {
-    /// <summary>The battle hooks log only their first three firings in a process, and StartTests looks for those lines.</summary>
-    public void Dispose()
-    {
-        foreach (var f in new[] { "startLogs", "endLogs" })
-            typeof(MayhemEffect).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-    }
-
     static int Count<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().Length;
 
     static float Lost(Player p) => p.data.maxHealth - p.data.health;
