@@ -34,8 +34,10 @@ public class StartTests : GameTest
     public void EveryHookRunsWithoutErrorOnAGame()
     {
         Game.Round(new[] { new[] { Card("Coin Flip") }, new[] { Card("Brimstone") } }, 3f);
-        Assert.True(Logged("Battle start hook fired"));
-        lock (Log) { Assert.Equal(2, Log.Count(l => l.Contains("Battle end hook fired"))); }
+        // The hook log lines are written for the first three battles of the process only, so the
+        // hooks are checked by the state they leave.
+        Assert.Equal(1, MildMayhem.Effects.MayhemEffect.Fight);
+        Assert.False(MildMayhem.Effects.MayhemEffect.BattleActive);
         Assert.False(Logged("[Error"));
     }
 }
