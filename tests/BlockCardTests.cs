@@ -101,7 +101,7 @@ public class BlockCardTests : GameTest
     }
 
     [Fact]
-    public void TimeBubbleSlowsEnemyBulletsInsideToAThirdAndGivesTheSpeedBackWhenTheyLeave()
+    public void TimeBubbleSlowsEnemyBulletsInsideTo35PercentAndGivesTheSpeedBackWhenTheyLeave()
     {
         BlockAt(20f, "Time Bubble");
         P0.transform.position = new Vector3(-10f, 5f, 0f);   // the bubble follows its owner
