@@ -34,8 +34,10 @@ public class StartTests : GameTest
     public void EveryHookRunsWithoutErrorOnAGame()
     {
         Game.Round(new[] { new[] { Card("Coin Flip") }, new[] { Card("Brimstone") } }, 3f);
-        Assert.True(Logged("Battle start hook fired"));
-        lock (Log) { Assert.Equal(2, Log.Count(l => l.Contains("Battle end hook fired"))); }
+        // The plugin logs only the first three battle starts and ends of a run, so the hooks are
+        // checked by their state: one battle started in this game, and it has ended.
+        Assert.Equal(1, MildMayhem.Effects.MayhemEffect.Fight);
+        Assert.False(MildMayhem.Effects.MayhemEffect.BattleActive);
         Assert.False(Logged("[Error"));
     }
 }

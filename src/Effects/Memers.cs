@@ -240,6 +240,7 @@ namespace MildMayhem.Effects
 
         float timer;
         bool armed;
+        bool sneezed;
         int extra;
         float dmgMult = 1f;
         Visuals.ChargeAura aura;
@@ -248,7 +249,7 @@ namespace MildMayhem.Effects
         {
             // The armed volley is modified first and then disarmed by AfterVolley, so the charge
             // covers exactly one volley.
-            Pipeline.AfterVolley += Disarm;
+            Pipeline.AfterVolley += OnVolley;
             Pipeline.Modify += Mod;
             aura = Visuals.ChargeAura.Create(Owner, Green);
         }
@@ -260,7 +261,7 @@ namespace MildMayhem.Effects
             Disarm();
             if (aura != null) UnityEngine.Object.Destroy(aura.gameObject);
             if (Pipeline == null) return;
-            Pipeline.AfterVolley -= Disarm;
+            Pipeline.AfterVolley -= OnVolley;
             Pipeline.Modify -= Mod;
         }
 
@@ -317,9 +318,19 @@ namespace MildMayhem.Effects
             Gun.damage /= dmgMult;
         }
 
+        // A volley announced in the frame the charge arms was fired before it, so it does not
+        // spend the charge; only a volley that sneezed disarms.
+        void OnVolley()
+        {
+            if (!sneezed) return;
+            sneezed = false;
+            Disarm();
+        }
+
         void Mod(ShotContext c)
         {
             if (!armed) return;
+            sneezed = true;
             Visuals.Vfx.Skin(c.Bullet, Visuals.Kind.Drop, Green, 0.55f, 0f, 90f,
                 Visuals.Kind.Dot, null, 0.4f, Visuals.Kind.Star, null, 4, true, false);
             // The muzzle burst and text appear once per volley, not once per drop.
