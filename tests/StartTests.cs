@@ -1,6 +1,7 @@
 using System.Linq;
 using MildMayhem;
 using MildMayhem.Cards;
+using MildMayhem.Effects;
 using RarityLib.Utils;
 using UnboundLib;
 using Xunit;
@@ -33,9 +34,12 @@ public class StartTests : GameTest
     [Fact]
     public void EveryHookRunsWithoutErrorOnAGame()
     {
+        // The plugin logs only the first three battle starts and ends of a process, so the hooks are
+        // seen through the battle count and state, whatever tests ran before.
+        int fights = MayhemEffect.Fight;
         Game.Round(new[] { new[] { Card("Coin Flip") }, new[] { Card("Brimstone") } }, 3f);
-        Assert.True(Logged("Battle start hook fired"));
-        lock (Log) { Assert.Equal(2, Log.Count(l => l.Contains("Battle end hook fired"))); }
+        Assert.Equal(fights + 1, MayhemEffect.Fight);
+        Assert.False(MayhemEffect.BattleActive);
         Assert.False(Logged("[Error"));
     }
 }

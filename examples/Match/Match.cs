@@ -40,6 +40,8 @@ public sealed class Match
             PlayerManager.instance.CreatePlayer(0, new Vector3(-10f, 0f, 0f)),
             PlayerManager.instance.CreatePlayer(1, new Vector3(10f, 0f, 0f)),
         };
+        // As in the game, a frame passes with the new players before the game's hooks run.
+        FrameLoop.Step(Frame);
         Hook("GameStart");
     }
 
