@@ -88,11 +88,16 @@ public sealed class Match
         Hook("RoundEnd");
     }
 
-    /// <summary>Frames of battle: each living player aims at the other, fires every 0.5 s and blocks every 2 s.
-    /// The point ends early when only one player is left alive.</summary>
+    /// <summary>Seconds between two shots of each player in Battle; 0 holds fire.</summary>
+    public float FireEvery = 0.5f;
+
+    /// <summary>Frames of battle: each living player aims at the other and walks toward it until they are
+    /// 1.5 units apart, fires every FireEvery seconds and blocks every 2 s from 0.25 s on. The point ends early when only
+    /// one player is left alive.</summary>
     public void Battle(float seconds)
     {
         int frames = Mathf.RoundToInt(seconds / Frame);
+        int fire = Mathf.RoundToInt(FireEvery / Frame);
         for (int f = 1; f <= frames && Players.Count(p => !p.data.dead) > 1; f++)
         {
             foreach (var p in Players)
@@ -100,9 +105,13 @@ public sealed class Match
                 if (p == null || p.data.dead) { continue; }
                 Player other = Players.FirstOrDefault(o => o != p && o != null && !o.data.dead);
                 if (other == null) { continue; }
-                p.data.aimDirection = (other.transform.position - p.transform.position).normalized;
-                if (f % 30 == 0) { p.GetComponentInChildren<Gun>().Attack(); }
-                if (f % 120 == 60) { p.GetComponentInChildren<Block>(true).TryBlock(); }
+                Vector3 to = other.transform.position - p.transform.position;
+                p.data.aimDirection = to.normalized;
+                // Walking is the player's input: it keeps the velocity at walking speed unless a knock is faster.
+                float walk = 6f * p.data.stats.movementSpeed * (to.x < 0f ? -1f : 1f);
+                if (Mathf.Abs(to.x) > 1.5f && Mathf.Abs(p.data.playerVel.velocity.x) < Mathf.Abs(walk)) { p.data.playerVel.velocity.x = walk; }
+                if (fire > 0 && f % fire == 0) { p.GetComponentInChildren<Gun>().Attack(); }
+                if (f % 120 == 15) { p.GetComponentInChildren<Block>(true).TryBlock(); }
             }
             FrameLoop.Step(Frame);
         }
@@ -111,7 +120,12 @@ public sealed class Match
     public static string Describe(Player p)
     {
         var names = p.data.currentCards.Select(c => c.cardName);
+        Gun gun = p.GetComponentInChildren<Gun>();
         return "player " + p.playerID + " (view " + p.data.view.ViewID + "): cards [" + string.Join(", ", names) + "], health "
-            + p.data.health.ToString("0.0") + " / " + p.data.maxHealth.ToString("0.0") + (p.data.dead ? ", dead" : ", alive");
+            + p.data.health.ToString("0.0") + " / " + p.data.maxHealth.ToString("0.0") + (p.data.dead ? ", dead" : ", alive")
+            + "\n  gun damage x" + gun.damage.ToString("0.00") + ", attack speed x" + gun.attackSpeed.ToString("0.00")
+            + ", bullet speed x" + gun.projectileSpeed.ToString("0.00") + ", bullets " + gun.numberOfProjectiles
+            + ", ammo " + p.GetComponentInChildren<GunAmmo>().maxAmmo + ", move speed x" + p.data.stats.movementSpeed.ToString("0.00")
+            + ", block cooldown " + p.GetComponentInChildren<Block>(true).Cooldown().ToString("0.00") + " s";
     }
 }

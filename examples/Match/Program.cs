@@ -1,5 +1,5 @@
 // Plays one game with the plugin loaded: the cards before "vs" go to player 0, those after to player 1.
-//   dotnet run --project examples/Match -- "Coin Flip" "Sneezing Fit" vs Brimstone [--rounds N] [--seconds S]
+//   dotnet run --project examples/Match -- "Coin Flip" "Sneezing Fit" vs Brimstone [--rounds N] [--seconds S] [--fire-every S]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,12 +7,14 @@ using System.Linq;
 
 int rounds = 3;
 float seconds = 10f;
+float fireEvery = 0.5f;
 var hands = new[] { new List<string>(), new List<string>() };
 int side = 0;
 for (int i = 0; i < args.Length; i++)
 {
     if (args[i] == "--rounds" && i + 1 < args.Length) { rounds = int.Parse(args[++i]); }
     else if (args[i] == "--seconds" && i + 1 < args.Length) { seconds = float.Parse(args[++i], System.Globalization.CultureInfo.InvariantCulture); }
+    else if (args[i] == "--fire-every" && i + 1 < args.Length) { fireEvery = float.Parse(args[++i], System.Globalization.CultureInfo.InvariantCulture); }
     else if (args[i].Equals("vs", StringComparison.OrdinalIgnoreCase)) { side = 1; }
     else { hands[side].Add(args[i]); }
 }
@@ -36,7 +38,7 @@ if (unknown.Count > 0)
     return 1;
 }
 
-var match = new Match();
+var match = new Match { FireEvery = fireEvery };
 for (int r = 1; r <= rounds; r++)
 {
     // The cards are picked in the first round; later rounds pick nothing more.
