@@ -92,14 +92,16 @@ public sealed class Match
     public float FireEvery = 0.5f;
 
     /// <summary>Frames of battle: each living player aims at the other and walks toward it until they are
-    /// 1.5 units apart, fires every FireEvery seconds and blocks every 2 s from 0.25 s on. The point ends early when only
-    /// one player is left alive.</summary>
+    /// 1.5 units apart, fires every FireEvery seconds and blocks every 2 s from 0.25 s on. The point ends early, a second
+    /// after only one player is left alive.</summary>
     public void Battle(float seconds)
     {
         int frames = Mathf.RoundToInt(seconds / Frame);
         int fire = Mathf.RoundToInt(FireEvery / Frame);
-        for (int f = 1; f <= frames && Players.Count(p => !p.data.dead) > 1; f++)
+        int after = 0;
+        for (int f = 1; f <= frames && after < 60; f++)
         {
+            if (Players.Count(p => !p.data.dead) < 2) { after++; }
             foreach (var p in Players)
             {
                 if (p == null || p.data.dead) { continue; }
@@ -107,9 +109,10 @@ public sealed class Match
                 if (other == null) { continue; }
                 Vector3 to = other.transform.position - p.transform.position;
                 p.data.aimDirection = to.normalized;
-                // Walking is the player's input: it keeps the velocity at walking speed unless a knock is faster.
-                float walk = 6f * p.data.stats.movementSpeed * (to.x < 0f ? -1f : 1f);
-                if (Mathf.Abs(to.x) > 1.5f && Mathf.Abs(p.data.playerVel.velocity.x) < Mathf.Abs(walk)) { p.data.playerVel.velocity.x = walk; }
+                // Walking is the player's input: it sets the velocity to walking speed, or to a stop once close,
+                // unless a knock is faster.
+                float walk = 6f * p.data.stats.movementSpeed;
+                if (Mathf.Abs(p.data.playerVel.velocity.x) <= walk) { p.data.playerVel.velocity.x = Mathf.Abs(to.x) > 1.5f ? walk * (to.x < 0f ? -1f : 1f) : 0f; }
                 if (fire > 0 && f % fire == 0) { p.GetComponentInChildren<Gun>().Attack(); }
                 if (f % 120 == 15) { p.GetComponentInChildren<Block>(true).TryBlock(); }
             }

@@ -571,17 +571,21 @@ public class ProjectileHit : MonoBehaviour
     public Player ownPlayer;
 
     private Vector3 last;
-    private bool tracking;
     private bool done;
+
+    // The path is checked from where the bullet was fired.
+    private void Start()
+    {
+        last = transform.position;
+    }
 
     private void Update()
     {
         if (done) return;
         Vector3 pos = transform.position;
-        Vector2 from = tracking ? (Vector2)last : (Vector2)pos;
+        Vector2 from = last;
         Vector2 to = pos;
         last = pos;
-        tracking = true;
 
         Player target = null;
         float best = float.MaxValue;
