@@ -129,6 +129,7 @@ public sealed class Match
             + "\n  gun damage x" + gun.damage.ToString("0.00") + ", attack speed x" + gun.attackSpeed.ToString("0.00")
             + ", bullet speed x" + gun.projectileSpeed.ToString("0.00") + ", bullets " + gun.numberOfProjectiles
             + ", ammo " + p.GetComponentInChildren<GunAmmo>().maxAmmo + ", move speed x" + p.data.stats.movementSpeed.ToString("0.00")
+            + ", jump x" + p.data.stats.jump.ToString("0.00") + ", gravity x" + p.data.stats.gravity.ToString("0.00")
             + ", block cooldown " + p.GetComponentInChildren<Block>(true).Cooldown().ToString("0.00") + " s";
     }
 }
