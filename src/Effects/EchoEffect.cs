@@ -189,15 +189,6 @@ namespace MildMayhem.Effects
                 Sfx.Cue("echo_chamber", last, 0.35f, 1f + 0.1f * delay);
                 if (path.Zap) ZapBolt.Attach(gameObject, transform, false, 0.7f);
             }
-            // Finishes only after the original has ended and the replay has reached its last
-            // sample.
-            if (t >= path.Duration && path.Ended)
-            {
-                Vfx.Burst(transform.position, Kind.Star, new Color(0.55f, 1f, 1f), 4, 5f, 0.3f,
-                    0.5f, 0f);
-                Destroy(gameObject);
-                return;
-            }
             Vector2 p = path.At(t);
             Vector2 d = p - last;
             transform.position = p;
@@ -219,6 +210,14 @@ namespace MildMayhem.Effects
                     }
             }
             last = p;
+            // Finishes only after the original has ended and the replay has reached its last
+            // sample, including the sweep up to it.
+            if (t >= path.Duration && path.Ended)
+            {
+                Vfx.Burst(transform.position, Kind.Star, new Color(0.55f, 1f, 1f), 4, 5f, 0.3f,
+                    0.5f, 0f);
+                Destroy(gameObject);
+            }
         }
     }
 }
