@@ -61,12 +61,6 @@ public class PlayerManager
         return player;
     }
 
-    public void RemovePlayer(Player player)
-    {
-        players.Remove(player);
-        if (player != null) UnityEngine.Object.DestroyImmediate(player.gameObject);
-    }
-
     // Between games: every player is destroyed at once and view ids start again at 1001.
     public void Clear()
     {

@@ -54,8 +54,6 @@ namespace UnityEngine
             Run((int)Math.Ceiling(seconds / dt - 0.001f), dt);
         }
 
-        public static void StartCoroutine(IEnumerator routine) { Start(routine); }
-
         public static void RunToEnd(IEnumerator routine, float dt = 1f / 60f, float maxSeconds = 600f)
         {
             Coroutine c = Start(routine);
