@@ -20,7 +20,7 @@ public class BlockCardTests : GameTest
     private void BlockAt(float distance, params string[] cards)
     {
         Pick(P0, cards);
-        P1.transform.position = new Vector3(-10f + distance, 0f, 0f);
+        Place(P1, -10f + distance);
         Assert.True(Block(P0).TryBlock());
     }
 
@@ -104,7 +104,8 @@ public class BlockCardTests : GameTest
     public void TimeBubbleSlowsEnemyBulletsInsideTo35PercentAndGivesTheSpeedBackWhenTheyLeave()
     {
         BlockAt(20f, "Time Bubble");
-        P0.transform.position = new Vector3(-10f, 5f, 0f);   // the bubble follows its owner
+        Place(P0, -10f, 5f);   // the bubble follows its owner, who hangs there
+        P0.data.stats.gravity = 0f;
         P1.data.aimDirection = Vector3.left;
         Gun(P1).Attack();   // passes 5 below P0, through the bubble, and never hits
         Run(0.45f);
@@ -119,7 +120,7 @@ public class BlockCardTests : GameTest
     {
         Pick(P0, "Campfire");
         P0.data.health = 50f;
-        P1.transform.position = new Vector3(-7f, 0f, 0f);
+        Place(P1, -7f);
         Block(P0).TryBlock();
         FrameLoop.Step(Match.Frame);
         Assert.Equal(55f, P0.data.health, 2);
@@ -199,7 +200,7 @@ public class BlockCardTests : GameTest
     {
         BlockAt(20f, "Traps");
         Run(2.9f);
-        P1.transform.position = new Vector3(-9f, -0.5f, 0f);
+        Place(P1, -9f);
         FrameLoop.Step(Match.Frame);
         Assert.Equal(100f, P1.data.health, 2);
         Run(0.2f);
@@ -246,7 +247,7 @@ public class BlockCardTests : GameTest
     public void MineLayerDropsAMineThatArmsAndBlastsAnEnemyThatComesClose()
     {
         BlockAt(20f, "Mine Layer");
-        P1.transform.position = new Vector3(-9f, 0f, 0f);
+        Place(P1, -9f);
         Run(0.7f);
         Assert.Equal(100f, P1.data.health, 2);
         Run(0.2f);
@@ -334,7 +335,7 @@ public class BlockCardTests : GameTest
     public void MineLayerKeepsThreeMinesAndRemovesTheOldest()
     {
         Pick(P0, "Mine Layer");
-        for (int i = 0; i < 4; i++) { P0.transform.position = new Vector3(-10f + 3f * i, 0f, 0f); Reblock(P0); Run(3.05f); }
+        for (int i = 0; i < 4; i++) { Place(P0, -10f + 3f * i); Reblock(P0); Run(3.05f); }
         FrameLoop.Step(Match.Frame);
         var xs = Object.FindObjectsOfType<MineFx>().Select(m => m.transform.position.x).OrderBy(x => x);
         Assert.Equal(new[] { -7f, -4f, -1f }, xs);

@@ -57,6 +57,9 @@ public abstract class GameTest
         FrameLoop.Step(Match.Frame);
     }
 
+    /// <summary>Puts p at x, standing on the floor, or that far above it.</summary>
+    protected static void Place(Player p, float x, float up = 0f) => p.transform.position = new Vector3(x, Match.StartPoints[0].y + up, 0f);
+
     protected static Gun Gun(Player p) => p.GetComponentInChildren<Gun>();
     protected static GunAmmo Ammo(Player p) => p.GetComponentInChildren<GunAmmo>();
     protected static Block Block(Player p) => p.GetComponentInChildren<Block>(true);

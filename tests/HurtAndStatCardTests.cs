@@ -43,7 +43,7 @@ public class HurtAndStatCardTests : GameTest
     public void PinataPanicBurstsSixteenCandiesWhenHurtThatHitNearbyEnemiesForSixPercentEach()
     {
         Fight(P0, "Pinata Panic");
-        P1.transform.position = new Vector3(-7f, 0f, 0f);
+        Place(P1, -7f);
         Hurt(P0, 10f);
         Assert.Equal(16, Bolts);
         Hurt(P0, 10f);
@@ -104,7 +104,7 @@ public class HurtAndStatCardTests : GameTest
         Fight(P0, "Counter Spark");
         Hurt(P0, 10f);
         Assert.Equal(100f, P1.data.health, 3);
-        P1.transform.position = new Vector3(2f, 0f, 0f);
+        Place(P1, 2f);
         Hurt(P0, 10f);
         Assert.Equal(91f, P1.data.health, 3);
         Hurt(P0, 10f);

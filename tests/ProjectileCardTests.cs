@@ -22,7 +22,6 @@ public class ProjectileCardTests : GameTest
 
     private static void Tough(Player p) => p.data.maxHealth = p.data.health = 1000f;
 
-    private static void Place(Player p, float x, float y = 0f) => p.transform.position = new Vector3(x, y, 0f);
 
     private static int Bolts(Player owner) => Object.FindObjectsOfType<Bolt>().Count(b => b.Owner == owner);
 
@@ -40,7 +39,8 @@ public class ProjectileCardTests : GameTest
         Run(0.5f);
         Assert.Equal(100f - 55f * 1.35f, P1.data.health, 3);
         Place(P0, -16f);
-        Place(P1, 10f, 8f);
+        Place(P1, 10f, 8f);   // hangs above the bullet's path
+        P1.data.stats.gravity = 0f;
         Shoot(P0, Vector2.right);
         Assert.Equal(1, Ammo(P0).currentAmmo);
         Run(2f);
@@ -220,7 +220,7 @@ public class ProjectileCardTests : GameTest
         Fight(P0, "Chain Zap");
         Rapid(P0);
         Place(P1, 2f);
-        Player p2 = PlayerManager.instance.CreatePlayer(1, new Vector3(8f, 0f, 0f));
+        Player p2 = PlayerManager.instance.CreatePlayer(1, new Vector3(8f, Match.StartPoints[1].y, 0f));
         Shoot(P0, Vector2.up);
         Shoot(P0, Vector2.up);
         Assert.Equal(100f, P1.data.health);

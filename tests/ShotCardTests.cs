@@ -105,7 +105,7 @@ public class ShotCardTests : GameTest
         float most = 0f;
         for (int i = 0; i < 20 && b != null; i++)
         {
-            most = Mathf.Max(most, Mathf.Abs(b.transform.position.y));
+            most = Mathf.Max(most, Mathf.Abs(b.transform.position.y - P0.transform.position.y));
             FrameLoop.Step(Match.Frame);
         }
         Assert.InRange(most, 0.4f, 0.65f);

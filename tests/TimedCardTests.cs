@@ -135,7 +135,7 @@ public class TimedCardTests : GameTest
     public void SentryGunTurretShootsTheEnemyInRange()
     {
         Fight(P0, "Sentry Gun");
-        P1.transform.position = new Vector3(0f, 0f, 0f);
+        Place(P1, 0f);
         Run(12.05f);
         Assert.Equal(1, Count<MmSentry>());
         Run(2f);
@@ -148,7 +148,7 @@ public class TimedCardTests : GameTest
     public void FireOrbitBurnsAnEnemyItTouches()
     {
         Fight(P0, "Fire Orbit");
-        P1.transform.position = new Vector3(-7.7f, 0f, 0f);
+        Place(P1, -7.7f);
         Run(11.05f);
         Assert.Equal(1, Count<MmOrbit>());
         Run(2f);
@@ -172,8 +172,11 @@ public class TimedCardTests : GameTest
         P0.data.health = 50f;
         Run(12.05f);
         var crate = UnityEngine.Object.FindObjectsOfType<MmCrate>().Single();
-        P0.transform.position = new Vector3(crate.transform.position.x, 0f, 0f);
-        Run(2f);
+        Run(4f);   // lands and rests on the floor while its owner is away
+        Assert.InRange(crate.transform.position.y - Match.StartPoints[0].y, -0.75f, 0.1f);
+        Assert.Equal(50f, P0.data.health);
+        Place(P0, crate.transform.position.x);
+        FrameLoop.Step(Match.Frame);
         Assert.Equal(75f, P0.data.health, 1);
         Assert.Equal(0, Count<MmCrate>());
     }

@@ -30,15 +30,21 @@ public sealed class Match
         return Plugin;
     }
 
-    /// <summary>A new game: two players with distinct view ids on opposite sides of the arena, then GameStart.</summary>
+    /// <summary>Where the players start: standing on the floor, on opposite sides of the arena.</summary>
+    public static readonly Vector3[] StartPoints = { OnFloor(-10f), OnFloor(10f) };
+
+    private static Vector3 OnFloor(float x) =>
+        new Vector3(x, Physics2D.Raycast(new Vector2(x, 0f), Vector2.down, 100f).point.y + PlayerVelocity.Feet, 0f);
+
+    /// <summary>A new game: two players with distinct view ids at the start points, then GameStart.</summary>
     public Match()
     {
         PlayerManager.instance.Clear();
         FrameLoop.ClearScene();
         Players = new[]
         {
-            PlayerManager.instance.CreatePlayer(0, new Vector3(-10f, 0f, 0f)),
-            PlayerManager.instance.CreatePlayer(1, new Vector3(10f, 0f, 0f)),
+            PlayerManager.instance.CreatePlayer(0, StartPoints[0]),
+            PlayerManager.instance.CreatePlayer(1, StartPoints[1]),
         };
         // As in the game, a frame passes with the new players before the game's hooks run.
         FrameLoop.Step(Frame);

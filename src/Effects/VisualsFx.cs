@@ -154,7 +154,7 @@ namespace MildMayhem.Effects
                 // Centred on the enemy, 2.6 apart. For example, 3 bombs land at -2.6, 0 and +2.6.
                 // The start x is the same as the landing x, and the bombs fall 0.2 s apart.
                 float x = at.x + (i - (count - 1) / 2f) * 2.6f;
-                float ground = Mathf.Max(GameApi.GroundY(new Vector2(x, at.y + 0.8f), 40f), at.y - 0.4f);
+                float ground = GameApi.GroundY(new Vector2(x, at.y + 0.8f), 40f);
                 v.Add(x); v.Add(view.yMax + 3f); v.Add(x); v.Add(ground); v.Add(i * 0.2f);
             }
             Net.Event(1, owner, enemy, seed, Net.Join(v.ToArray()));

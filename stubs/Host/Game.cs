@@ -111,28 +111,40 @@ public class CharacterData : MonoBehaviour
     public HealthHandler healthHandler;
 }
 
-// Moves the player by its velocity each frame; the velocity decays by 0.9 per 1/60 s and the
-// position stays inside the arena. Nothing else moves a player.
+// Moves the player by its velocity each frame: the horizontal velocity decays by 0.9 per 1/60 s, and the position
+// stays inside the arena. A player stands on the floor with its feet 0.75 below its centre; the floor or a wall it
+// is stopped by takes that part of the velocity. Nothing else moves a player.
 public class PlayerVelocity : MonoBehaviour
 {
+    public const float Feet = 0.75f;
+
     public Vector2 velocity;
 
     private void Update()
     {
         float dt = Time.deltaTime;
-        Vector3 pos = transform.position;
-        pos += (Vector3)(velocity * dt);
+        Vector3 pos = transform.position + (Vector3)(velocity * dt);
         Rect r = Arena.Bounds();
-        pos.x = Mathf.Clamp(pos.x, r.xMin, r.xMax);
-        pos.y = Mathf.Clamp(pos.y, r.yMin, r.yMax);
-        transform.position = pos;
-        velocity *= Mathf.Pow(0.9f, dt * 60f);
-        if (velocity.sqrMagnitude < 0.0001f) velocity = Vector2.zero;
+        Vector3 kept = new Vector3(Mathf.Clamp(pos.x, r.xMin, r.xMax), Mathf.Clamp(pos.y, r.yMin + Feet, r.yMax), pos.z);
+        if (kept.x != pos.x) velocity.x = 0f;
+        if (kept.y != pos.y) velocity.y = 0f;
+        transform.position = kept;
+        GetComponent<CharacterData>().isGrounded = kept.y <= r.yMin + Feet;
+        velocity.x *= Mathf.Pow(0.9f, dt * 60f);
+        if (Mathf.Abs(velocity.x) < 0.01f) velocity.x = 0f;
     }
 }
 
+// Pulls the player down at 30 units/s² times its stats.gravity; its PlayerVelocity, which moves after it, stops
+// the fall on the floor.
 public class Gravity : MonoBehaviour
 {
+    private const float Pull = 30f;
+
+    private void Update()
+    {
+        GetComponent<PlayerVelocity>().velocity.y -= Pull * GetComponent<CharacterStatModifiers>().gravity * Time.deltaTime;
+    }
 }
 
 public class CharacterStatModifiers : MonoBehaviour

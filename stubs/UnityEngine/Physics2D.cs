@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's 2D physics: an empty world (rays hit nothing), colliders as holders, bodies that fall and move.
+// Stand-in for UnityEngine's 2D physics: the level is the arena Camera.main shows, whose floor and two walls rays hit;
+// colliders as holders, bodies that fall and move.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,9 +18,41 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance) { return new RaycastHit2D[0]; }
+        private static Collider2D[] level;
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return default(RaycastHit2D); }
+        // Every part of the level the ray meets within distance, nearest first. The floor and the walls are solid
+        // beyond the arena's edges, so a ray that starts inside one meets it at distance 0.
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance)
+        {
+            Vector2 dir = direction.normalized;
+            Camera cam = Camera.main;
+            float depth = Mathf.Abs(cam.transform.position.z);
+            Vector3 low = cam.ViewportToWorldPoint(new Vector3(0f, 0f, depth));
+            Vector3 high = cam.ViewportToWorldPoint(new Vector3(1f, 1f, depth));
+            if (level == null || level[0] == null)
+            {
+                var go = new GameObject("Level");
+                Object.DontDestroyOnLoad(go);
+                level = new[] { go.AddComponent<Collider2D>(), go.AddComponent<Collider2D>(), go.AddComponent<Collider2D>() };
+            }
+            // Each part (floor, left wall, right wall): its collider, how far inside it the origin is and how fast the ray goes further in.
+            float[] inside = { low.y - origin.y, low.x - origin.x, origin.x - high.x };
+            float[] rate = { -dir.y, -dir.x, dir.x };
+            var hits = new List<RaycastHit2D>();
+            for (int i = 0; i < level.Length; i++)
+            {
+                float at = inside[i] >= 0f ? 0f : rate[i] > 0f ? -inside[i] / rate[i] : float.PositiveInfinity;
+                if (at <= distance) hits.Add(new RaycastHit2D { collider = level[i], distance = at, point = origin + dir * at });
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits.ToArray();
+        }
+
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance)
+        {
+            RaycastHit2D[] hits = RaycastAll(origin, direction, distance);
+            return hits.Length > 0 ? hits[0] : default(RaycastHit2D);
+        }
 
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2) { }
     }
