@@ -83,7 +83,7 @@ public class OddsMenuConfigTests : GameTest
             Run(0.5f);
             Match.Hook("PickStart");
             Assert.All(first, c => Assert.Equal(Base(c) / 1.9f, Mod(c), 3));
-            var never = Match.Cards.First(c => !first.Contains(c));
+            var never = Match.Cards.First(c => c.GetComponent<MayhemCard>() != null && !first.Contains(c));
             Assert.Equal(Base(never) * 1.25f, Mod(never), 3);
 
             // A new offer fades the earlier counts by 0.85 before adding its own.

@@ -53,38 +53,56 @@ public sealed class Match
 
     public static void Hook(string key) => FrameLoop.RunToEnd(GameModeManager.TriggerHook(key), Frame);
 
-    /// <summary>The plugin's cards, as the game's pool holds them.</summary>
+    /// <summary>The game's own cards and the plugin's, as the game's pool holds them.</summary>
     public static IEnumerable<CardInfo> Cards => UnboundLib.Utils.CardManager.activeCards;
 
     /// <summary>A card by its title or its class name, case and spaces ignored; null if unknown.</summary>
     public static CardInfo Find(string name)
     {
         string key = Key(name);
-        return Cards.FirstOrDefault(c => Key(c.cardName) == key || Key(c.GetComponent<CustomCard>().GetType().Name) == key
-            || Key(c.GetComponent<CustomCard>().GetType().Name) == key + "card");
+        return Cards.FirstOrDefault(c => Key(c.cardName) == key || c.GetComponent<CustomCard>() is CustomCard custom
+            && (Key(custom.GetType().Name) == key || Key(custom.GetType().Name) == key + "card"));
     }
 
     private static string Key(string s) => new string(s.Where(char.IsLetterOrDigit).ToArray()).ToLowerInvariant();
 
-    /// <summary>The pick: the card on offer among others (CardChoice.spawnedCards, seeded by the player's view id and hand),
-    /// its stats applied to the player and its OnAddCard called, then the offer cleared.</summary>
-    public static void Pick(Player player, CardInfo card)
+    /// <summary>The offer a player sees: five cards of the pool (CardChoice.spawnedCards, seeded by the player's view id
+    /// and hand), with the given card among them, shown for a second while the player chooses.</summary>
+    public static void Offer(Player player, CardInfo card = null)
     {
         var offer = CardChoice.instance;
         offer.Offer(5, new System.Random(player.data.view.ViewID * 31 + player.data.currentCards.Count));
-        if (!offer.spawnedCards.Contains(card.gameObject)) { offer.spawnedCards[0] = card.gameObject; }
-        card.GetComponent<ApplyCardStats>().Pick(player);
-        offer.Clear();
+        if (card != null && !offer.spawnedCards.Contains(card.gameObject)) { offer.spawnedCards[0] = card.gameObject; }
+        FrameLoop.RunSeconds(1f, Frame);
     }
 
-    /// <summary>One round: the pick phase with the given hands, then a battle of the given length.</summary>
+    /// <summary>The pick: the card on offer, its stats applied to the player and its OnAddCard called, then the offer
+    /// cleared.</summary>
+    public static void Pick(Player player, CardInfo card)
+    {
+        Offer(player, card);
+        card.GetComponent<ApplyCardStats>().Pick(player);
+        CardChoice.instance.Clear();
+    }
+
+    /// <summary>One round, started afresh: the last round's bullets gone, the players revived, standing still at their
+    /// start points with their blocks ready. Then the pick phase, in which each player is shown an offer and takes the
+    /// cards of its hand (a player with none takes nothing), and a battle of the given length.</summary>
     public void Round(IList<CardInfo>[] hands, float seconds)
     {
-        foreach (var p in Players) { p.GetComponent<HealthHandler>().Revive(true); }
-        Hook("PickStart");
-        for (int i = 0; i < Players.Length && i < hands.Length; i++)
+        foreach (var bullet in UnityEngine.Object.FindObjectsOfType<ProjectileHit>()) { UnityEngine.Object.Destroy(bullet.gameObject); }
+        for (int i = 0; i < Players.Length; i++)
         {
-            foreach (var card in hands[i]) { Pick(Players[i], card); }
+            Players[i].GetComponent<HealthHandler>().Revive(true);
+            Players[i].transform.position = StartPoints[i];
+            Players[i].data.playerVel.velocity = Vector2.zero;
+            Players[i].data.block.ResetCD(false);
+        }
+        Hook("PickStart");
+        for (int i = 0; i < Players.Length; i++)
+        {
+            if (i >= hands.Length || hands[i].Count == 0) { Offer(Players[i]); CardChoice.instance.Clear(); }
+            else { foreach (var card in hands[i]) { Pick(Players[i], card); } }
         }
         Hook("PickEnd");
         Hook("RoundStart");
@@ -136,6 +154,9 @@ public sealed class Match
             + ", bullet speed x" + gun.projectileSpeed.ToString("0.00") + ", bullets " + gun.numberOfProjectiles
             + ", ammo " + p.GetComponentInChildren<GunAmmo>().maxAmmo + ", move speed x" + p.data.stats.movementSpeed.ToString("0.00")
             + ", jump x" + p.data.stats.jump.ToString("0.00") + ", gravity x" + p.data.stats.gravity.ToString("0.00")
-            + ", block cooldown " + p.GetComponentInChildren<Block>(true).Cooldown().ToString("0.00") + " s";
+            + ", block cooldown " + p.GetComponentInChildren<Block>(true).Cooldown().ToString("0.00") + " s"
+            + "\n  reload time " + (gun.reloadTime + gun.reloadTimeAdd).ToString("0.00") + " s, knockback x" + gun.knockback.ToString("0.00")
+            + ", bounces " + gun.reflects + ", life steal " + p.data.stats.lifeSteal.ToString("0.00") + ", extra jumps "
+            + p.data.stats.numberOfJumps + ", extra blocks " + p.data.block.additionalBlocks + ", respawns " + p.data.stats.respawns;
     }
 }

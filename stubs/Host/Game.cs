@@ -513,13 +513,42 @@ public class CardThemeColor
     }
 }
 
-// The pick screen: the card pool and the cards on offer. A plain object, made at load.
+// The pick screen: the card pool and the cards on offer. A plain object, made at load with the game's own cards.
 public class CardChoice
 {
     public static CardChoice instance = new CardChoice();
 
     public List<CardInfo> cards = new List<CardInfo>();
     public List<GameObject> spawnedCards = new List<GameObject>();
+
+    // The game's own cards, in the pool (and UnboundLib's active cards) before any mod adds one: one of each rarity,
+    // with no stats and no effect.
+    private CardChoice()
+    {
+        foreach (var rarity in new[] { CardInfo.Rarity.Common, CardInfo.Rarity.Uncommon, CardInfo.Rarity.Rare })
+        {
+            var info = CardTemplate("Plain " + rarity).GetComponent<CardInfo>();
+            info.cardName = "Plain " + rarity;
+            info.rarity = rarity;
+            cards.Add(info);
+            UnboundLib.Utils.CardManager.Add(info);
+        }
+    }
+
+    // A card's template object, kept across scenes and inactive: CardInfo, ApplyCardStats, a template Gun,
+    // CharacterStatModifiers and Block.
+    internal static GameObject CardTemplate(string name)
+    {
+        var go = new GameObject(name);
+        UnityEngine.Object.DontDestroyOnLoad(go);
+        go.SetActive(false);
+        go.AddComponent<CardInfo>();
+        go.AddComponent<ApplyCardStats>();
+        go.AddComponent<Gun>().MakeTemplate();
+        go.AddComponent<CharacterStatModifiers>();
+        go.AddComponent<Block>();
+        return go;
+    }
 
     // Puts count distinct cards of the pool on offer (the templates themselves), each draw weighted
     // by RarityUtils.DrawWeight.

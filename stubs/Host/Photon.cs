@@ -5,7 +5,7 @@ namespace Photon.Pun
 {
     public static class PhotonNetwork
     {
-        // False (offline) unless a test sets it.
+        // False (offline) unless a test or the example's --online sets it.
         public static bool InRoom { get; set; }
 
         public static void Destroy(GameObject targetGo)

@@ -63,20 +63,17 @@ namespace UnboundLib.Cards
 
         public abstract void OnAddCard(Player player, Gun gun, GunAmmo gunAmmo, CharacterData data, HealthHandler health, Gravity gravity, Block block, CharacterStatModifiers characterStats);
 
-        // Builds the card's template object (kept across scenes, inactive): CardInfo, ApplyCardStats,
-        // Gun, CharacterStatModifiers, Block and the card itself; fills CardInfo from the getters, runs
-        // SetupCard on the template and adds the card to CardChoice.instance.cards and CardManager.activeCards.
+        // Builds the card's template object as the game builds its own (CardChoice.CardTemplate) with the card
+        // itself on it; fills CardInfo from the getters, runs SetupCard on the template and adds the card to
+        // CardChoice.instance.cards and CardManager.activeCards.
         public static void BuildCard<T>() where T : CustomCard
         {
-            var go = new GameObject(typeof(T).Name);
-            UnityEngine.Object.DontDestroyOnLoad(go);
-            go.SetActive(false);
-            var info = go.AddComponent<CardInfo>();
-            var cardStats = go.AddComponent<ApplyCardStats>();
-            var gun = go.AddComponent<Gun>();
-            gun.MakeTemplate();
-            var statModifiers = go.AddComponent<CharacterStatModifiers>();
-            var block = go.AddComponent<Block>();
+            var go = CardChoice.CardTemplate(typeof(T).Name);
+            var info = go.GetComponent<CardInfo>();
+            var cardStats = go.GetComponent<ApplyCardStats>();
+            var gun = go.GetComponent<Gun>();
+            var statModifiers = go.GetComponent<CharacterStatModifiers>();
+            var block = go.GetComponent<Block>();
             T card = go.AddComponent<T>();
 
             info.cardName = card.GetTitle();
@@ -218,9 +215,10 @@ namespace UnboundLib.Networking
     public static class NetworkingManager
     {
         // Runs the [UnboundRPC] public static method of that name on targetType here; the sender is
-        // one of the clients that receive it.
+        // one of the clients that receive it. Each call is traced on the console as "rpc Type.Method(args)".
         public static void RPC(Type targetType, string methodName, params object[] data)
         {
+            Console.WriteLine("rpc " + targetType.Name + "." + methodName + "(" + string.Join(", ", data) + ")");
             MethodInfo found = null;
             foreach (var m in targetType.GetMethods(BindingFlags.Public | BindingFlags.Static))
                 if (m.Name == methodName && m.GetCustomAttributes(typeof(UnboundRPCAttribute), false).Length > 0) { found = m; break; }
