@@ -48,6 +48,11 @@ namespace MildMayhem
         /// </summary>
         internal static bool AnimatedArt = true;
 
+        /// <summary>
+        /// Dead Man's Coin throws logged so far; it logs its first 12.
+        /// </summary>
+        internal static int CoinLogs;
+
         internal const int CardCount = 100;
 
         private static ConfigEntry<bool> effectsEntry;

@@ -22,7 +22,6 @@ public class ProjectileCardTests : GameTest
 
     private static void Tough(Player p) => p.data.maxHealth = p.data.health = 1000f;
 
-
     private static int Bolts(Player owner) => Object.FindObjectsOfType<Bolt>().Count(b => b.Owner == owner);
 
     private static Vector2 StepUntilKnocked(Player p)
@@ -171,12 +170,12 @@ public class ProjectileCardTests : GameTest
     }
 
     [Fact]
-    public void RocketLauncherBulletsExplodeWhereTheyEnd()
+    public void RocketLauncherBulletsExplodeWhereTheyEndAtTheirVolleysDamageMultiplier()
     {
-        Fight(P0, "Rocket Launcher");
+        Fight(P0, "Rocket Launcher", "Boomerang Bullets");
         Fire(P0);
         Run(1f);
-        Assert.Equal(100f - 55f * 0.85f - 14f * 0.85f, P1.data.health, 2);
+        Assert.Equal(100f - (55f + 14f) * 0.85f * 1.35f, P1.data.health, 2);
         Assert.True(P1.transform.position.x > 10.5f);
     }
 

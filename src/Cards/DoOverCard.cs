@@ -9,7 +9,7 @@ namespace MildMayhem.Cards
         protected override string Id => "do_over";
         protected override string Title => "Do-Over";
         protected override string Desc => "Block to rewind: you jump back to where you stood 3 seconds ago and heal a bit.";
-        protected override CardInfo.Rarity RarityValue => CardInfo.Rarity.Uncommon;
+        protected override Tier Level => Tier.Wild;
         protected override CardThemeColor.CardThemeColorType Theme => CardThemeColor.CardThemeColorType.ColdBlue;
         /// <summary>
         /// These labels repeat Back, HealAmount and Cooldown from DoOverEffect, so change both

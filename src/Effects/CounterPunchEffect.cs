@@ -60,8 +60,8 @@ namespace MildMayhem.Effects
 
             var cyan = new Color(0.6f, 0.85f, 1f);
             Vfx.Skin(c.Bullet, Kind.Bolt, cyan, 1.4f,
-                tCol: new Color(cyan.r, cyan.g, cyan.b, 0.6f), tKind: Kind.Dot, tEvery: 0.4f,
-                haloKind: Kind.Star, trail: 4);
+                trailTint: new Color(cyan.r, cyan.g, cyan.b, 0.6f), trailKind: Kind.Dot,
+                burstKind: Kind.Star, burstCount: 4);
 
             // FirstInVolley limits the muzzle ring to once per volley.
             if (c.FirstInVolley) Vfx.Ring(Pipeline.GunPosition, cyan, 3f, SpeedBonus);

@@ -247,8 +247,8 @@ namespace MildMayhem.Effects
 
         protected override void Begin()
         {
-            // The armed volley is modified first and then disarmed by AfterVolley, so the charge
-            // covers exactly one volley.
+            // A volley fired while armed is modified first (it sneezes), and AfterVolley then
+            // disarms only after a volley that sneezed, so the charge covers exactly one volley.
             Pipeline.AfterVolley += OnVolley;
             Pipeline.Modify += Mod;
             aura = Visuals.ChargeAura.Create(Owner, Green);

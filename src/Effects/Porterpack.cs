@@ -401,9 +401,10 @@ namespace MildMayhem.Effects
         {
             Vfx.Skin(c.Bullet, Kind.Rocket, Color.white, 1.6f, 0f, 0f,
                 Kind.Flame, new Color(1f, 0.7f, 0.3f, 0.9f), 0.7f, Kind.Puff, new Color(0.6f, 0.6f, 0.6f, 0.5f), 0, true, true);
-            // Scale and the pipeline damage multiplier are read when fired. The Explosive synergy
-            // is read later, at impact.
-            Player me = Owner; float power = Mathf.Min(Scale, 1.6f) * Pipeline.LastDamageMult;
+            // Scale is read when fired. The damage multiplier is this volley's, the one the whole
+            // Modify chain gives this bullet, clamped as the bullet's damage is. It and the
+            // Explosive synergy are read at impact.
+            Player me = Owner; float power = Mathf.Min(Scale, 1.6f);
             MmBulletEnd.Attach(c.Bullet, (p, d) =>
             {
                 float a = Synergy.Mult(me, Theme.Explosive);
@@ -411,7 +412,7 @@ namespace MildMayhem.Effects
                 Sfx.Cue("rocket_launcher", p, 0.7f);
                 // The radius grows with the square root of the synergy, the damage linearly. With
                 // synergy 2 and power 1, the radius is about 4.5 and the damage is 28.
-                Combat.Blast(me, p, 3.2f * Mathf.Sqrt(a), 14f * a * power, 15f, 0.55f);
+                Combat.Blast(me, p, 3.2f * Mathf.Sqrt(a), 14f * a * power * Mathf.Clamp(c.DamageMult, 0.1f, ShotPipeline.MaxDamageMult), 15f, 0.55f);
             }, () => BattleActive && !Dead);
             // Only the first bullet of a volley plays the launch sound, so multi-bullet volleys do
             // not stack it.

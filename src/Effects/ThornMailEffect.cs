@@ -45,8 +45,8 @@ namespace MildMayhem.Effects
             cooldown = Time.time + 0.2f;
             Vector3 at = Owner.transform.position;
             Vfx.Burst(at, Kind.Spike, new Color(0.85f, 0.88f, 0.95f), count: 8,
-                      speed: 9f, size: 0.5f, life: 0.8f, spreadDeg: 4f);
-            Vfx.Ring(at, new Color(0.85f, 0.88f, 0.95f, 0.9f), radius: 4f, width: 0.3f);
+                      speed: 9f, size: 0.5f, life: 0.8f);
+            Vfx.Ring(at, new Color(0.85f, 0.88f, 0.95f, 0.9f), size: 4f, life: 0.3f);
 
             Player target = GameApi.NearestEnemy(Owner, at);
             if (target == null) return;
