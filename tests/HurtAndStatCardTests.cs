@@ -46,8 +46,8 @@ public class HurtAndStatCardTests : GameTest
         Place(P1, -7f);
         Hurt(P0, 10f);
         Assert.Equal(16, Bolts);
-        Hurt(P0, 10f);
-        Assert.True(Bolts <= 16);
+        Hurt(P0, 10f);   // inside the 1.5 s cooldown: no second burst
+        Assert.Equal(16, Bolts);
         Run(1.5f);
         float lost = 100f - P1.data.health;
         Assert.True(lost >= 6f);

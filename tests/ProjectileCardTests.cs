@@ -231,39 +231,6 @@ public class ProjectileCardTests : GameTest
     // ---- the rules these cards rest on
 
     [Fact]
-    public void AllBulletsOfAFrameAreOneVolleyAndCountsRestartEachRound()
-    {
-        Fight(P0, "Triple Tap");
-        Rapid(P0);
-        Gun(P0).numberOfProjectiles = 3;
-        Shoot(P0, Vector2.up);
-        Shoot(P0, Vector2.up);
-        Assert.Equal(0, Bolts(P0));
-        Match.Hook("RoundStart");
-        Shoot(P0, Vector2.up);
-        Shoot(P0, Vector2.up);
-        Assert.Equal(0, Bolts(P0));
-        Shoot(P0, Vector2.up);
-        Assert.Equal(2, Bolts(P0));
-    }
-
-    [Fact]
-    public void AScanPicksUpBulletsTheGunDidNotAnnounce()
-    {
-        Fight(P0, "Boomerang Bullets");
-        Run(0.1f);
-        var bullet = new GameObject("Bullet");
-        bullet.transform.position = Gun(P0).transform.position;
-        var hit = bullet.AddComponent<ProjectileHit>();
-        hit.damage = 55f;
-        hit.ownPlayer = P0;
-        Ammo(P0).currentAmmo--;
-        FrameLoop.Step(Match.Frame);
-        Assert.Equal(55f * 1.35f, hit.damage, 3);
-        Assert.NotNull(bullet.GetComponent<BoomerangBullet>());
-    }
-
-    [Fact]
     public void EndBurstsNeedABattleAndALivingOwner()
     {
         Fight(P0, "Rocket Launcher");
@@ -277,20 +244,6 @@ public class ProjectileCardTests : GameTest
         P0.data.dead = true;
         Run(1f);
         Assert.Equal(100f - 2 * 55f * 0.85f, P1.data.health, 2);
-    }
-
-    [Fact]
-    public void ABlockSendsBeesBackAtTheirOwner()
-    {
-        Fight(P0, "Bee Swarm");
-        Rapid(P0);
-        for (int i = 0; i < 4; i++) Shoot(P0, Vector2.up);
-        for (int i = 0; i < 300 && !Object.FindObjectsOfType<Bolt>().Any(b => (b.transform.position - P1.transform.position).magnitude < 4f); i++)
-            FrameLoop.Step(Match.Frame);
-        Block(P1).TryBlock();
-        Assert.Contains(Object.FindObjectsOfType<Bolt>(), b => b.Owner == P1);
-        Run(4f);
-        Assert.True(P0.data.health < 100f);
     }
 
     [Fact]

@@ -277,10 +277,6 @@ namespace BepInEx.Logging
 
         public void LogError(object data) { Write("Error", data); }
 
-        public void LogMessage(object data) { Write("Message", data); }
-
-        public void LogDebug(object data) { Write("Debug", data); }
-
         private void Write(string level, object data)
         {
             string line = "[" + level.PadRight(7) + ":" + SourceName + "] " + data;

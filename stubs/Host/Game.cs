@@ -474,11 +474,7 @@ public class CardInfo : MonoBehaviour
     }
 
     public string cardName = "";
-    public string cardDestription = "";
-    public CardInfoStat[] cardStats = new CardInfoStat[0];
     public Rarity rarity;
-    public GameObject cardArt;
-    public CardThemeColor.CardThemeColorType colorTheme;
     public bool allowMultiple = true;
 }
 

@@ -64,7 +64,7 @@ namespace UnboundLib.Cards
         public abstract void OnAddCard(Player player, Gun gun, GunAmmo gunAmmo, CharacterData data, HealthHandler health, Gravity gravity, Block block, CharacterStatModifiers characterStats);
 
         // Builds the card's template object as the game builds its own (CardChoice.CardTemplate) with the card
-        // itself on it; fills CardInfo from the getters, runs SetupCard on the template and adds the card to
+        // itself on it; fills CardInfo's name and rarity from the getters, runs SetupCard on the template and adds the card to
         // CardChoice.instance.cards and CardManager.activeCards.
         public static void BuildCard<T>() where T : CustomCard
         {
@@ -77,11 +77,13 @@ namespace UnboundLib.Cards
             T card = go.AddComponent<T>();
 
             info.cardName = card.GetTitle();
-            info.cardDestription = card.GetDescription();
-            info.cardStats = card.GetStats() ?? new CardInfoStat[0];
             info.rarity = card.GetRarity();
-            info.cardArt = card.GetCardArt();
-            info.colorTheme = card.GetTheme();
+            // The description, stats, art and theme are made as the game asks for them; the stand-in shows no card
+            // face, so it keeps none of them.
+            card.GetDescription();
+            card.GetStats();
+            card.GetCardArt();
+            card.GetTheme();
             go.name = info.cardName;
 
             card.SetupCard(info, gun, cardStats, statModifiers, block);
@@ -159,16 +161,9 @@ namespace UnboundLib.GameModes
 
     public static class GameModeHooks
     {
-        public const string HookGameStart = "GameStart";
-        public const string HookGameEnd = "GameEnd";
-        public const string HookRoundStart = "RoundStart";
         public const string HookRoundEnd = "RoundEnd";
-        public const string HookPointStart = "PointStart";
         public const string HookPointEnd = "PointEnd";
-        public const string HookPickStart = "PickStart";
         public const string HookPickEnd = "PickEnd";
-        public const string HookPlayerPickStart = "PlayerPickStart";
-        public const string HookPlayerPickEnd = "PlayerPickEnd";
         public const string HookBattleStart = "BattleStart";
     }
 

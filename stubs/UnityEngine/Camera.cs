@@ -8,8 +8,6 @@ namespace UnityEngine
         private const float HalfWidth = 18f, HalfHeight = 10f;
         private static readonly List<Camera> cameras = new List<Camera>();
 
-        public bool orthographic { get; set; }
-
         public static Camera main
         {
             get
@@ -18,9 +16,7 @@ namespace UnityEngine
                     if (c.enabled) return c;
                 var go = new GameObject("Main Camera");
                 go.transform.position = new Vector3(0f, 0f, -10f);
-                Camera cam = go.AddComponent<Camera>();
-                cam.orthographic = true;
-                return cam;
+                return go.AddComponent<Camera>();
             }
         }
 

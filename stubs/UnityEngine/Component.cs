@@ -74,7 +74,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> cache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
-        internal static bool Has(Component target, string message) { return Find(target.GetType(), message) != null; }
 
         internal static void Send(Component target, string message)
         {

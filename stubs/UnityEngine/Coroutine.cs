@@ -1,17 +1,10 @@
-// Stand-in for UnityEngine's coroutine waits (WaitForSeconds, WaitForSecondsRealtime) and the routine runner behind them.
+// Stand-in for UnityEngine's coroutine wait (WaitForSecondsRealtime) and the routine runner behind it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public sealed class WaitForSeconds
-    {
-        internal readonly float seconds;
-
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -47,7 +40,6 @@ namespace UnityEngine
     internal sealed class Coroutine
     {
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        private float resumeAt = -1f;
         internal bool done;
 
         internal Coroutine(IEnumerator routine) { stack.Push(routine); }
@@ -61,11 +53,6 @@ namespace UnityEngine
         internal void Advance()
         {
             if (done) return;
-            if (resumeAt >= 0f)
-            {
-                if (Time.time < resumeAt) return;
-                resumeAt = -1f;
-            }
             try
             {
                 while (stack.Count > 0)
@@ -82,7 +69,6 @@ namespace UnityEngine
                         stack.Push(nested);
                         continue;
                     }
-                    if (current is WaitForSeconds w) resumeAt = Time.time + w.seconds;
                     return;
                 }
             }
