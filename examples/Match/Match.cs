@@ -148,7 +148,7 @@ public sealed class Match
     {
         var names = p.data.currentCards.Select(c => c.cardName);
         Gun gun = p.GetComponentInChildren<Gun>();
-        return "player " + p.playerID + " (view " + p.data.view.ViewID + "): cards [" + string.Join(", ", names) + "], health "
+        return "player " + p.playerID + " (view " + p.data.view.ViewID + ") at " + p.transform.position + ": cards [" + string.Join(", ", names) + "], health "
             + p.data.health.ToString("0.0") + " / " + p.data.maxHealth.ToString("0.0") + (p.data.dead ? ", dead" : ", alive")
             + "\n  gun damage x" + gun.damage.ToString("0.00") + ", attack speed x" + gun.attackSpeed.ToString("0.00")
             + ", bullet speed x" + gun.projectileSpeed.ToString("0.00") + ", bullets " + gun.numberOfProjectiles
