@@ -523,8 +523,9 @@ public class CardChoice
     {
         foreach (var rarity in new[] { CardInfo.Rarity.Common, CardInfo.Rarity.Uncommon, CardInfo.Rarity.Rare })
         {
-            var info = CardTemplate("Plain " + rarity).GetComponent<CardInfo>();
-            info.cardName = "Plain " + rarity;
+            string name = "Plain " + rarity;
+            var info = CardTemplate(name).GetComponent<CardInfo>();
+            info.cardName = name;
             info.rarity = rarity;
             cards.Add(info);
             UnboundLib.Utils.CardManager.Add(info);

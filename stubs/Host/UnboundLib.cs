@@ -64,8 +64,8 @@ namespace UnboundLib.Cards
         public abstract void OnAddCard(Player player, Gun gun, GunAmmo gunAmmo, CharacterData data, HealthHandler health, Gravity gravity, Block block, CharacterStatModifiers characterStats);
 
         // Builds the card's template object as the game builds its own (CardChoice.CardTemplate) with the card
-        // itself on it; fills CardInfo's name and rarity from the getters, runs SetupCard on the template and adds the card to
-        // CardChoice.instance.cards and CardManager.activeCards.
+        // itself on it; fills CardInfo's name and rarity from the getters, runs SetupCard on the template and
+        // adds the card to CardChoice.instance.cards and CardManager.activeCards.
         public static void BuildCard<T>() where T : CustomCard
         {
             var go = CardChoice.CardTemplate(typeof(T).Name);

@@ -74,7 +74,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> cache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
-
         internal static void Send(Component target, string message)
         {
             MethodInfo m = Find(target.GetType(), message);

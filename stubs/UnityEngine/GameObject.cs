@@ -31,7 +31,6 @@ namespace UnityEngine
 
         public Transform transform { get; }
 
-
         public bool activeInHierarchy
         {
             get

@@ -35,7 +35,8 @@ namespace UnityEngine
                 Object.DontDestroyOnLoad(go);
                 level = new[] { go.AddComponent<Collider2D>(), go.AddComponent<Collider2D>(), go.AddComponent<Collider2D>() };
             }
-            // Each part (floor, left wall, right wall): its collider, how far inside it the origin is and how fast the ray goes further in.
+            // Each part (floor, left wall, right wall): how far inside it the origin is, and how fast the ray goes
+            // further in.
             float[] inside = { low.y - origin.y, low.x - origin.x, origin.x - high.x };
             float[] rate = { -dir.y, -dir.x, dir.x };
             var hits = new List<RaycastHit2D>();
