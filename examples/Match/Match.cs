@@ -1,6 +1,7 @@
 // The host's part, played over the stand-ins: loads the plugin as the loader does and plays a
 // game between two players as the host game does. The tests drive the plugin through it too.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using MildMayhem;
@@ -118,13 +119,18 @@ public sealed class Match
     /// <summary>Frames of battle: each living player aims at the other and walks toward it until they are
     /// 1.5 units apart, fires every FireEvery seconds and blocks every 2 s from 0.25 s on. The point ends early, a second
     /// after only one player is left alive.</summary>
-    public void Battle(float seconds)
+    public void Battle(float seconds) => FrameLoop.RunToEnd(Input(seconds), Frame, float.PositiveInfinity); // Input ends it
+
+    /// <summary>The players' input, read inside each frame as the host reads it in Update: a bullet fired in a frame
+    /// first moves in the next one, after the plugin's LateUpdate of its own frame.</summary>
+    private IEnumerator Input(float seconds)
     {
         int frames = Mathf.RoundToInt(seconds / Frame);
         int fire = Mathf.RoundToInt(FireEvery / Frame);
         int after = 0;
         for (int f = 1; f <= frames && after < 60; f++)
         {
+            yield return null;
             if (Players.Count(p => !p.data.dead) < 2) { after++; }
             foreach (var p in Players)
             {
@@ -140,7 +146,6 @@ public sealed class Match
                 if (fire > 0 && f % fire == 0) { p.GetComponentInChildren<Gun>().Attack(); }
                 if (f % 120 == 15) { p.GetComponentInChildren<Block>(true).TryBlock(); }
             }
-            FrameLoop.Step(Frame);
         }
     }
 
