@@ -106,8 +106,7 @@ public class BlockCardTests : GameTest
         BlockAt(20f, "Time Bubble");
         Place(P0, -10f, 5f);   // the bubble follows its owner, who hangs there
         P0.data.stats.gravity = 0f;
-        P1.data.aimDirection = Vector3.left;
-        Gun(P1).Attack();   // passes 5 below P0, through the bubble, and never hits
+        Fire(P1, Vector3.left);   // passes 5 below P0, through the bubble, and never hits
         Run(0.45f);
         Assert.Equal(45f * 0.35f, BulletVelocity().magnitude, 2);
         var bullet = Object.FindObjectsOfType<MoveTransform>().Single();
@@ -356,8 +355,7 @@ public class BlockCardTests : GameTest
     {
         FrameLoop.Step(Match.Frame);   // the players of the new game are seen from this frame on
         Fight(P1, "Bee Swarm");
-        P1.data.aimDirection = Vector3.up;
-        for (int i = 0; i < 4; i++) { Ammo(P1).currentAmmo = 3; Gun(P1).Attack(); Run(0.35f); }
+        for (int i = 0; i < 4; i++) { Ammo(P1).currentAmmo = 3; Fire(P1, Vector3.up); Run(0.35f); }
         var bees = Object.FindObjectsOfType<Bolt>();
         Assert.Equal(6, bees.Length);
         while (bees.Min(b => Vector2.Distance(b.transform.position, P0.transform.position)) > 4.5f) { FrameLoop.Step(Match.Frame); }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -48,13 +49,16 @@ public abstract class GameTest
 
     protected static void Run(float seconds) => FrameLoop.RunSeconds(seconds, Match.Frame);
 
-    /// <summary>Aims p at the other player and fires once, then steps a frame.</summary>
-    protected void Fire(Player p)
+    /// <summary>A frame in which p aims, at the other player unless told where, and fires once, inside the frame as the
+    /// example's input does.</summary>
+    protected void Fire(Player p, Vector3? aim = null) => FrameLoop.RunToEnd(Shot(p, aim), Match.Frame);
+
+    private IEnumerator Shot(Player p, Vector3? aim)
     {
+        yield return null;
         Player other = p == P0 ? P1 : P0;
-        p.data.aimDirection = (other.transform.position - p.transform.position).normalized;
+        p.data.aimDirection = aim ?? (other.transform.position - p.transform.position).normalized;
         Gun(p).Attack();
-        FrameLoop.Step(Match.Frame);
     }
 
     /// <summary>Puts p at x, standing on the floor, or that far above it.</summary>

@@ -6,13 +6,6 @@ using Xunit;
 /// <summary>Cards that add projectiles or steer bullets in flight, played through the pick path.</summary>
 public class ProjectileCardTests : GameTest
 {
-    private static void Shoot(Player p, Vector2 aim)
-    {
-        p.data.aimDirection = aim;
-        Gun(p).Attack();
-        FrameLoop.Step(Match.Frame);
-    }
-
     /// <summary>No cooldown between shots and a deep magazine, so each Fire is one more volley.</summary>
     private static void Rapid(Player p)
     {
@@ -40,7 +33,7 @@ public class ProjectileCardTests : GameTest
         Place(P0, -16f);
         Place(P1, 10f, 8f);   // hangs above the bullet's path
         P1.data.stats.gravity = 0f;
-        Shoot(P0, Vector2.right);
+        Fire(P0, Vector2.right);
         Assert.Equal(1, Ammo(P0).currentAmmo);
         Run(2f);
         Assert.Equal(2, Ammo(P0).currentAmmo);
@@ -66,7 +59,7 @@ public class ProjectileCardTests : GameTest
         Rapid(P0);
         Tough(P1);
         Place(P1, 0f);
-        for (int i = 0; i < 4; i++) Shoot(P0, Vector2.up);
+        for (int i = 0; i < 4; i++) Fire(P0, Vector2.up);
         Assert.Equal(0, Bolts(P0));
         Fire(P0);
         Assert.Equal(1, Bolts(P0));
@@ -161,10 +154,10 @@ public class ProjectileCardTests : GameTest
     {
         Fight(P0, "Spiral Burst");
         Rapid(P0);
-        for (int i = 0; i < 5; i++) Shoot(P0, Vector2.up);
+        for (int i = 0; i < 5; i++) Fire(P0, Vector2.up);
         Run(0.6f);
         Assert.Equal(0, Bolts(P0));
-        Shoot(P0, Vector2.up);
+        Fire(P0, Vector2.up);
         Run(0.8f);
         Assert.Equal(14, Bolts(P0));
     }
@@ -220,10 +213,10 @@ public class ProjectileCardTests : GameTest
         Rapid(P0);
         Place(P1, 2f);
         Player p2 = PlayerManager.instance.CreatePlayer(1, new Vector3(8f, Match.StartPoints[1].y, 0f));
-        Shoot(P0, Vector2.up);
-        Shoot(P0, Vector2.up);
+        Fire(P0, Vector2.up);
+        Fire(P0, Vector2.up);
         Assert.Equal(100f, P1.data.health);
-        Shoot(P0, Vector2.up);
+        Fire(P0, Vector2.up);
         Assert.Equal(91f, P1.data.health, 3);
         Assert.Equal(100f - 9f * 0.7f, p2.data.health, 3);
     }

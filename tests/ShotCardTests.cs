@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using MildMayhem;
@@ -21,9 +22,15 @@ public class ShotCardTests : GameTest
         var old = Bullets(p);
         Player other = p == P0 ? P1 : P0;
         p.data.aimDirection = (other.transform.position - p.transform.position).normalized;
-        for (int i = 0; i < 600 && !Gun(p).Attack(); i++) { FrameLoop.Step(Match.Frame); }
+        FrameLoop.RunToEnd(Attack(p), Match.Frame, 10f);
         FrameLoop.Step(Match.Frame);
         return Bullets(p).Where(b => !old.Contains(b)).ToList();
+    }
+
+    /// <summary>p's input: tries the trigger inside each frame until the gun fires.</summary>
+    static IEnumerator Attack(Player p)
+    {
+        do { yield return null; } while (!Gun(p).Attack());
     }
 
     float Shot(Player p) => Volley(p).Single().damage;
