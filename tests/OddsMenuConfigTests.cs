@@ -62,8 +62,16 @@ public class OddsMenuConfigTests : GameTest
             Assert.Equal(equalize ? 1.25f : 0.4f, RarityUtils.DrawWeight(stock), 3);
             // A card another mod weighted itself is left alone.
             Assert.Equal(2f, Mod(weighted));
+
+            // Offered, then a new game: the card this code equalized is weighed afresh.
+            CardChoice.instance.spawnedCards.Add(stock.gameObject);
+            Run(0.5f);
+            Match.Hook("PickStart");
+            Assert.Equal(equalize ? 1f / 1.9f : 0.4f, RarityUtils.DrawWeight(stock), 3);
+            Match.Hook("GameStart");
+            Assert.Equal(equalize ? 1.25f : 0.4f, RarityUtils.DrawWeight(stock), 3);
         }
-        finally { DropCards(stock, weighted); Plugin.EqualizeAll = saved; }
+        finally { CardChoice.instance.Clear(); DropCards(stock, weighted); Plugin.EqualizeAll = saved; }
     }
 
     [Fact]

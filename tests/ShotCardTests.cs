@@ -288,13 +288,16 @@ public class ShotCardTests : GameTest
     [Fact]
     public void MonopolyRollsEveryFifthVolleyOnTheBoard()
     {
-        // View 1002 rolls 5 (Jail), 5 (Chance: +10% health), 3 (a property).
+        // View 1002 rolls 5 (Jail), 5 (Chance: +10% health), 3 (a property); each volley is two bullets.
         Fight(P1, "Monopoly");
         Magazine(P1, 20);
+        Gun(P1).numberOfProjectiles = 2;
         P1.data.health = 50f;
-        var shots = Shots(P1, 15);
+        var shots = Enumerable.Range(0, 15).Select(_ => Volley(P1).Select(b => b.damage).ToArray()).ToArray();
+        Assert.All(shots, v => Assert.Equal(2, v.Length));
         Assert.Equal(new[] { Hit, Hit, Hit, Hit, Hit * 0.7f, Hit * 0.7f, Hit, Hit, Hit, Hit, Hit, Hit, Hit, Hit, Hit * 1.05f },
-            shots, (a, b) => Math.Abs(a - b) < 0.01f);
+            shots.Select(v => v[1]), (a, b) => Math.Abs(a - b) < 0.01f);
+        Assert.All(shots, v => Assert.Equal(v[0], v[1], 2));
         Assert.Equal(60f, P1.data.health, 2);
     }
 

@@ -126,6 +126,8 @@ namespace MildMayhem.Effects
                 // Ending here also restores every slowed bullet.
                 if (owner == null || age >= life) { Finish(); return; }
                 Vector3 o = owner.transform.position;
+                // The bubble itself moves along too, so a closing ring without the owner plays here.
+                transform.position = o;
                 // Pop in fast, then a gentle breathe.
                 float grow = Mathf.Clamp01(age / 0.25f);
                 // Reaches full size at 0.25 s; the breathe then moves the 13-unit diameter between

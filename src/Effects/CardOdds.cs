@@ -26,6 +26,11 @@ namespace MildMayhem.Effects
         /// Cards whose weight is left alone until the next NewGame.
         /// </summary>
         private static readonly HashSet<string> Skip = new HashSet<string>();
+        /// <summary>
+        /// Stock cards whose weight this code has written. Kept across games, since that weight
+        /// then no longer reads as the standard 1.
+        /// </summary>
+        private static readonly HashSet<string> Equalized = new HashSet<string>();
         private static string lastOffer = "";
         private static float pollAt;
 
@@ -103,12 +108,13 @@ namespace MildMayhem.Effects
                         }
                         else if (Plugin.EqualizeAll)
                         {
-                            // A stock card whose weight is already non-standard belongs to another mod's scheme.
+                            // A stock card whose weight is already non-standard, and not written by an
+                            // earlier game here, belongs to another mod's scheme.
                             float orig = RarityUtils.GetCardRarityModifier(card);
                             float standard = RarityUtils.GetRarityData(card.rarity).calculatedRarity;
                             // A standard weight of zero or less is skipped, which also keeps the
                             // division below from running on it.
-                            if (!Mathf.Approximately(orig, 1f) || standard <= 0f)
+                            if (!(Mathf.Approximately(orig, 1f) || Equalized.Contains(name)) || standard <= 0f)
                             {
                                 Skip.Add(name);
                                 continue;
@@ -117,6 +123,7 @@ namespace MildMayhem.Effects
                             // alike. For example, a calculated rarity of 0.4 gives 2.5, and 0.4 ×
                             // 2.5 = 1.
                             baseWeight = 1f / standard;
+                            Equalized.Add(name);
                         }
                         else
                         {

@@ -12,13 +12,20 @@ public sealed class MmMonopolyEffect : MayhemEffect
     // deterministic ring: 0 GO, 1 Property, 2 Chance, 3 Jail, 4 Tax
     private static readonly int[] Board = { 0, 1, 1, 2, 1, 3, 1, 1, 4, 1, 2, 1 };
     private int pos, props, shots, rolls, jail;
-    private float bonus = 1f; // Chance: x2 on the rolling shot
+    private float bonus = 1f; // Chance: x2 on the rolling volley
 
     protected override void Begin() => Pipeline.Modify += Mod;
     protected override void End() { if (Pipeline != null) Pipeline.Modify -= Mod; }
 
     private void Mod(ShotContext c)
     {
+        if (c.FirstInVolley)
+        {
+            // Counted down as each volley starts, before a roll, so Jail and the x2 bonus cover
+            // every shot of the rolling volley, and Jail also the next one.
+            if (jail > 0) jail--;
+            bonus = 1f;
+        }
         // Only the first shot of a volley advances the count, so the dice roll every 5th volley,
         // before this shot's multiplier is built.
         if (c.FirstInVolley && ++shots % 5 == 0) Roll();
@@ -26,13 +33,6 @@ public sealed class MmMonopolyEffect : MayhemEffect
         // at 8 with Scale 1.5.
         var m = (1f + Mathf.Min(0.6f, 0.05f * props * Mathf.Min(Scale, 1.5f))) * bonus;
         if (jail > 0) m *= 0.7f;
-        if (c.FirstInVolley)
-        {
-            // Counted down after the multiplier is taken, so Jail and the x2 bonus cover the
-            // rolling shot itself.
-            if (jail > 0) jail--;
-            bonus = 1f;
-        }
         if (!Mathf.Approximately(m, 1f)) c.DamageMult *= m;
     }
 
