@@ -65,7 +65,7 @@ namespace MildMayhem.Visuals
         private static readonly Dictionary<Transform, SpriteRenderer> Skins = new Dictionary<Transform, SpriteRenderer>();
 
         // Spawns a sprite that follows the bullet: optionally hides the bullet's own sprites (replace), adds an optional soft halo,
-        // a muzzle flash for the first skin of a frame, and a SkinFx component that follows, spins and bursts when the bullet dies.
+        // a muzzle flash for the first skin of a frame, and a SkinFx component that follows, spins, trails and bursts when the bullet dies.
         public static GameObject Skin(GameObject bullet, Kind kind, Color tint, float size, float spin = 0f, float rot = 0f, Kind trailKind = Kind.Dot, Color? trailTint = null, float trailSize = 0.4f, Kind burstKind = Kind.Star, Color? burstTint = null, int burstCount = 4, bool glow = true, bool replace = false)
         {
             // Returns null when there is no bullet or effects or skins are off, so callers must
@@ -109,6 +109,7 @@ namespace MildMayhem.Visuals
             fx.Target = bullet.transform;
             fx.Spin = spin;
             fx.BaseRot = rot;
+            fx.HasTrail = true; fx.TrailKind = trailKind; fx.TrailTint = trailTint ?? tint; fx.TrailSize = trailSize;
             // With burstCount at zero, BurstCount stays 0 and the skin leaves no burst when the
             // bullet dies.
             if (burstCount > 0) { fx.BurstKind = burstKind; fx.BurstTint = burstTint ?? tint; fx.BurstCount = burstCount; }
