@@ -21,7 +21,7 @@ internal static class Combat
             if (!GameApi.IsEnemy(owner, p)) continue;
             Vector2 diff = (Vector2)p.transform.position - (Vector2)center;
             // Takes 0.85 off for the body, so a player touching the center counts as distance 0.
-            float dist = Mathf.Max(0f, diff.magnitude - 0.85f);
+            float dist = Mathf.Max(0f, diff.magnitude - Tuning.BodyRadius);
             bool isDirect = p == direct;
             if (dist > radius && !isDirect) continue;
             // Example with radius 4, distance 2 and minFalloff 0.45: Lerp(1, 0.45, 0.5) = 0.725.
