@@ -205,7 +205,6 @@ namespace MildMayhem
                 {
                     var pars = forceMethod.GetParameters();
                     var args = new object[pars.Length];
-                    int boolIndex = 0;
                     for (int i = 0; i < pars.Length; i++)
                     {
                         var t = pars[i].ParameterType;
@@ -214,7 +213,6 @@ namespace MildMayhem
                         else if (t == typeof(bool)) args[i] = true;
                         else if (t == typeof(float)) args[i] = 0f;
                         else args[i] = t.IsValueType ? Activator.CreateInstance(t) : null;
-                        if (t == typeof(bool)) boolIndex++;
                     }
                     forceMethod.Invoke(h, args);
                     viaGame = true;
