@@ -615,7 +615,6 @@ namespace MildMayhem
             }
             if (healMethod != null)
             {
-                // Parameters after the amount take their declared defaults.
                 var ps = healMethod.GetParameters();
                 var args = new object[ps.Length];
                 args[0] = amount;
