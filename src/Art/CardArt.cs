@@ -133,10 +133,10 @@ namespace MildMayhem.Art
         private float breathe;
         private Vector3 basePos;
 
-        public void Setup(Image img, Sprite[] f, float framesPerSecond)
+        public void Setup(Image img, Sprite[] sprites, float framesPerSecond)
         {
             image = img;
-            frames = f;
+            frames = sprites;
             fps = framesPerSecond;
             // The phase is spread over a full sine cycle, about 2π. The ranges are bob 3 to 8,
             // tilt 1.2 to 2.8 degrees, and breathe 2.5% to 5.5%.
