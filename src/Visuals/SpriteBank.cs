@@ -4,7 +4,7 @@ using UnityEngine;
 namespace MildMayhem.Visuals
 {
     /// <summary>
-    /// Sprite art painted in code through the small <see cref="Px"/> pixel canvas. Each sprite
+    /// Sprite art painted in code through the small <see cref="PixelCanvas"/>. Each sprite
     /// is built on first request and cached. Sprites are keyed by <see cref="Kind"/>.
     /// </summary>
     internal static class SpriteBank
@@ -57,12 +57,12 @@ namespace MildMayhem.Visuals
                 {
                     // Centre 32 and radius 31 reach from 1 to 63, so the disc nearly fills the 64
                     // canvas. Like Ring, Portal and Hole, this case skips the Outline call.
-                    var p = new Px(64, 64); p.Radial(32, 32, 31, Color.white);
+                    var p = new PixelCanvas(64, 64); p.Radial(32, 32, 31, Color.white);
                     return p.ToSprite();
                 }
                 case Kind.Star:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     // Four triangles, one per tip at 3 or 61 on each axis, each with its base on
                     // the 24..40 span through the centre. Together they form a four-pointed star.
                     p.Tri(32, 3, 40, 32, 24, 32, Color.white);
@@ -73,7 +73,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Cannonball:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Line(40, 50, 46, 58, 2f, Rgb(0.6f, 0.42f, 0.2f));
                     p.Ellipse(32, 30, 22, 22, Rgb(0.2f, 0.21f, 0.27f));
                     p.Ellipse(24, 38, 7f, 5f, Rgb(0.62f, 0.64f, 0.74f));
@@ -83,7 +83,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Coin:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Ellipse(32, 32, 25, 25, Rgb(1f, 0.85f, 0.25f));
                     p.Ellipse(32, 32, 18, 18, Rgb(1f, 0.94f, 0.6f));
                     p.Box(30, 22, 34, 42, Rgb(0.85f, 0.65f, 0.15f));
@@ -92,7 +92,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Duck:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Tri(10, 22, 2, 36, 18, 28, Rgb(1f, 0.85f, 0.2f));
                     p.Ellipse(30, 24, 21, 14, Rgb(1f, 0.85f, 0.2f));
                     p.Ellipse(26, 24, 10, 6, Rgb(0.95f, 0.7f, 0.1f));
@@ -104,7 +104,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Meteor:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Tri(18, 30, 46, 30, 32, 62, Rgb(1f, 0.55f, 0.12f));
                     p.Tri(25, 30, 39, 30, 32, 52, Rgb(1f, 0.88f, 0.3f));
                     p.Ellipse(32, 22, 17, 17, Rgb(0.46f, 0.3f, 0.26f));
@@ -115,7 +115,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Candy:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Tri(18, 32, 5, 44, 5, 20, Color.white);
                     p.Tri(46, 32, 59, 44, 59, 20, Color.white);
                     p.Ellipse(32, 32, 15, 11, Color.white);
@@ -125,7 +125,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Peel:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Tri(10, 24, 2, 38, 18, 30, Rgb(1f, 0.9f, 0.3f));
                     p.Tri(54, 24, 62, 38, 46, 30, Rgb(1f, 0.9f, 0.3f));
                     p.Tri(24, 20, 32, 6, 40, 20, Rgb(1f, 0.9f, 0.3f));
@@ -136,7 +136,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Drop:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Tri(24, 30, 40, 30, 32, 56, Color.white);
                     p.Ellipse(32, 24, 13, 13, Color.white);
                     // Alpha 0.6 is one of the few non-opaque fills; the other two are the Bee
@@ -147,7 +147,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Flame:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Tri(16, 26, 48, 26, 32, 62, Rgb(1f, 0.5f, 0.1f));
                     p.Ellipse(32, 22, 17, 17, Rgb(1f, 0.5f, 0.1f));
                     p.Tri(23, 24, 41, 24, 32, 50, Rgb(1f, 0.85f, 0.25f));
@@ -157,7 +157,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Bolt:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     // The inner line (16 to 50, width 3.5) sits inside the outer one (10 to 54,
                     // width 8) on the same row y = 32.
                     p.Line(10, 32, 54, 32, 8f, Rgb(0.55f, 0.82f, 1f));
@@ -167,13 +167,13 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Ring:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Annulus(32, 32, 26, 30, Color.white);
                     return p.ToSprite();
                 }
                 case Kind.Boomerang:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Line(8, 48, 30, 18, 7f, Rgb(0.95f, 0.55f, 0.15f));
                     p.Line(30, 18, 56, 40, 7f, Rgb(0.95f, 0.55f, 0.15f));
                     p.Line(10, 46, 30, 21, 2.5f, Rgb(1f, 0.8f, 0.4f));
@@ -185,7 +185,7 @@ namespace MildMayhem.Visuals
                 {
                     // The larger canvas is needed here: the right arm ends at x = 80 and the body
                     // spans y 36..88 (62 ± 26), both past the 64 used elsewhere.
-                    var p = new Px(96, 96);
+                    var p = new PixelCanvas(96, 96);
                     var c = Rgb(0.36f, 0.74f, 0.96f);
                     p.Line(40, 24, 40, 6, 5f, c); p.Line(58, 24, 58, 6, 5f, c); // antennae
                     p.Ellipse(49, 34, 17, 15, c);                               // head
@@ -202,7 +202,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Sword:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Line(32, 24, 32, 54, 5f, Rgb(0.85f, 0.92f, 1f));
                     p.Tri(27, 54, 37, 54, 32, 63, Rgb(0.85f, 0.92f, 1f));
                     p.Line(32, 26, 32, 52, 1.5f, Color.white);
@@ -216,7 +216,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Crescent:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Ellipse(30, 32, 27, 27, Color.white);
                     // Cut takes the same four-number form as Ellipse, centred 13 units left of the
                     // white disc at (30, 32).
@@ -226,7 +226,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.PokeBall:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     // Both halves share centre (32, 32) and radius 25 and differ only in colour
                     // and the final argument, 1 or -1.
                     p.EllipseHalf(32, 32, 25, 25, Rgb(0.9f, 0.15f, 0.15f), 1);
@@ -239,7 +239,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Critter:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Tri(14, 40, 20, 60, 30, 44, Color.white);
                     p.Tri(50, 40, 44, 60, 34, 44, Color.white);
                     p.Ellipse(22, 10, 7, 5, Color.white);
@@ -253,7 +253,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Portal:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     // Concentric rings from the same centre with radii 30, 26, 20, 15 and 8
                     // alternate dark and light green. The three lines then radiate from the
                     // centre.
@@ -269,7 +269,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Hole:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     // The background disc has radius 30; the two Annulus bands take radius pairs
                     // 20..25 and 10..14, and a black centre of radius 7 follows.
                     p.Ellipse(32, 32, 30, 30, Rgb(0.12f, 0.06f, 0.22f));
@@ -284,7 +284,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Bee:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Ellipse(26, 46, 10, 7, new Color(0.8f, 0.95f, 1f, 0.95f));
                     p.Ellipse(38, 46, 8, 6, new Color(0.8f, 0.95f, 1f, 0.95f));
                     p.Tri(14, 30, 4, 32, 14, 34, Ink);
@@ -298,7 +298,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Seven:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Line(16, 50, 48, 50, 5f, Rgb(0.9f, 0.1f, 0.15f));
                     p.Line(48, 50, 26, 12, 5f, Rgb(0.9f, 0.1f, 0.15f));
                     p.Outline(2, Ink);
@@ -306,7 +306,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Cherry:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Line(22, 26, 34, 52, 2f, Rgb(0.2f, 0.6f, 0.2f));
                     p.Line(42, 24, 34, 52, 2f, Rgb(0.2f, 0.6f, 0.2f));
                     p.Ellipse(40, 54, 8, 4, Rgb(0.3f, 0.8f, 0.3f));
@@ -318,7 +318,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Lemon:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Ellipse(32, 32, 23, 16, Rgb(1f, 0.92f, 0.3f));
                     p.Tri(8, 32, 14, 27, 14, 37, Rgb(1f, 0.92f, 0.3f));
                     p.Tri(56, 32, 50, 27, 50, 37, Rgb(1f, 0.92f, 0.3f));
@@ -329,7 +329,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Panel:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     // Two crossed boxes, 8..56 by 4..60 and 4..60 by 8..56, leave a notch at each
                     // corner. Four radius-4 ellipses centred on those notch corners, (8,8) to
                     // (56,56), round them off.
@@ -341,7 +341,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Die:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     // Same rounded-square build as Panel, inset by 2: boxes 10..54 by 6..58 and
                     // 6..58 by 10..54, with corner circles at 10 and 54.
                     p.Box(10, 6, 54, 58, Color.white); p.Box(6, 10, 58, 54, Color.white);
@@ -355,7 +355,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Snowball:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Ellipse(32, 32, 24, 24, Rgb(0.95f, 0.97f, 1f));
                     p.Ellipse(38, 26, 14, 14, Rgb(0.84f, 0.9f, 0.98f));
                     p.Ellipse(24, 40, 6, 5, Color.white);
@@ -366,7 +366,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Cow:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Line(8, 34, 4, 20, 1.5f, Ink);          // tail
                     p.Line(20, 24, 20, 8, 3f, Color.white);   // horn
                     p.Line(42, 24, 42, 8, 3f, Color.white);
@@ -380,7 +380,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Clock:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Ellipse(32, 32, 26, 26, Color.white);
                     p.Annulus(32, 32, 21, 24, Rgb(0.55f, 0.75f, 0.95f));
                     // The two hands start at the centre. One runs 18 units straight to (32, 50);
@@ -395,7 +395,7 @@ namespace MildMayhem.Visuals
                 case Kind.Clover:
                 {
                     var green = Rgb(0.1f, 0.45f, 0.15f);
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Line(32, 28, 38, 6, 2f, green);                          // stem
                     p.Ellipse(24, 40, 11, 11, Rgb(0.2f, 0.75f, 0.3f));
                     p.Ellipse(40, 40, 11, 11, Rgb(0.2f, 0.75f, 0.3f));
@@ -407,7 +407,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Lighter:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Tri(30, 44, 22, 52, 28, 62, Rgb(1f, 0.55f, 0.1f));       // flame
                     p.Tri(34, 44, 42, 52, 36, 62, Rgb(1f, 0.55f, 0.1f));
                     p.Ellipse(32, 52, 8, 10, Rgb(1f, 0.6f, 0.15f));
@@ -421,7 +421,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Fly:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Ellipse(18, 40, 13, 9, new Color(0.82f, 0.88f, 1f, 0.85f));
                     p.Ellipse(46, 40, 13, 9, new Color(0.82f, 0.88f, 1f, 0.85f));
                     p.Ellipse(32, 26, 11, 14, Rgb(0.16f, 0.12f, 0.12f));       // head
@@ -434,7 +434,7 @@ namespace MildMayhem.Visuals
                 case Kind.Bear:
                 {
                     var brown = Rgb(0.55f, 0.35f, 0.18f);
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Ellipse(16, 52, 9, 9, Rgb(0.45f, 0.28f, 0.14f));          // feet
                     p.Ellipse(48, 52, 9, 9, Rgb(0.45f, 0.28f, 0.14f));
                     p.Ellipse(32, 32, 24, 22, brown);                            // body
@@ -449,7 +449,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Anvil:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Box(10, 40, 54, 54, Rgb(0.32f, 0.34f, 0.4f));              // base
                     p.Tri(54, 42, 62, 46, 54, 50, Rgb(0.32f, 0.34f, 0.4f));      // horn
                     p.Box(24, 26, 42, 40, Rgb(0.28f, 0.3f, 0.36f));              // waist
@@ -460,7 +460,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Axe:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Line(32, 6, 32, 58, 2.4f, Rgb(0.55f, 0.36f, 0.18f));       // handle
                     p.Ellipse(44, 44, 16, 13, Rgb(0.72f, 0.75f, 0.82f));         // head
                     p.Cut(52, 44, 9, 8);                                         // curved cut
@@ -469,7 +469,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Crate:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Box(10, 12, 54, 52, Color.white);                          // box body
                     p.Box(26, 18, 38, 46, Rgb(0.9f, 0.15f, 0.2f));               // red cross
                     p.Box(16, 26, 48, 38, Rgb(0.9f, 0.15f, 0.2f));
@@ -479,7 +479,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Sentry:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Line(20, 6, 32, 28, 2f, Rgb(0.3f, 0.32f, 0.4f));           // legs
                     p.Line(44, 6, 32, 28, 2f, Rgb(0.3f, 0.32f, 0.4f));
                     p.Ellipse(32, 36, 15, 13, Rgb(0.5f, 0.55f, 0.65f));
@@ -492,7 +492,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Rocket:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Box(10, 24, 46, 40, Rgb(0.8f, 0.82f, 0.9f));               // body
                     p.Tri(46, 22, 46, 42, 62, 32, Rgb(0.9f, 0.15f, 0.2f));       // nose cone
                     p.Tri(10, 24, 2, 14, 18, 24, Rgb(0.9f, 0.15f, 0.2f));        // fins
@@ -504,7 +504,7 @@ namespace MildMayhem.Visuals
                 case Kind.Miku:
                 {
                     var teal = Rgb(0.1f, 0.78f, 0.78f);
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Ellipse(9, 22, 7, 22, teal);                               // left pigtail
                     p.Ellipse(55, 22, 7, 22, teal);                              // right pigtail
                     p.Ellipse(32, 38, 23, 20, teal);                             // hair back
@@ -522,7 +522,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Bomb:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Line(32, 50, 41, 59, 2f, Rgb(0.6f, 0.42f, 0.2f));          // fuse
                     p.Ellipse(32, 28, 21, 21, Rgb(0.16f, 0.16f, 0.22f));
                     p.Box(26, 46, 38, 53, Rgb(0.55f, 0.58f, 0.66f));
@@ -534,7 +534,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Pizza:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Tri(10, 54, 54, 54, 32, 6, Rgb(1f, 0.8f, 0.3f));           // slice
                     p.Box(8, 52, 56, 60, Rgb(0.85f, 0.55f, 0.2f));               // crust
                     p.Ellipse(27, 40, 5, 5, Rgb(0.85f, 0.15f, 0.15f));           // pepperonis
@@ -547,7 +547,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Campfire:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Line(12, 10, 52, 22, 4f, Rgb(0.45f, 0.28f, 0.15f));        // crossed logs
                     p.Line(52, 10, 12, 22, 4f, Rgb(0.4f, 0.25f, 0.13f));
                     p.Tri(18, 18, 46, 18, 32, 60, Rgb(1f, 0.5f, 0.1f));          // orange flame
@@ -558,7 +558,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Bird:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Ellipse(30, 30, 18, 12, Color.white);                      // body
                     p.Ellipse(47, 38, 9, 9, Color.white);                        // head
                     p.Tri(55, 40, 63, 36, 55, 34, Rgb(1f, 0.7f, 0.2f));          // beak
@@ -570,7 +570,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Trap:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     p.Box(6, 8, 58, 18, Rgb(0.55f, 0.58f, 0.66f));               // steel base
                     // Six teeth, t = 0..5. Each has its base at y = 18 and its tip at y = 40. The
                     // base is 8 wide, starting at 8 + 9t, and the step is 9, which leaves a 1-unit
@@ -584,7 +584,7 @@ namespace MildMayhem.Visuals
                 }
                 case Kind.Spike:
                 {
-                    var p = new Px(64, 64);
+                    var p = new PixelCanvas(64, 64);
                     // Eight spikes: four on the axes with points at 2 or 62, four on the diagonals
                     // with points at 9 or 55. A central disc of radius 14 covers the inner ends of
                     // their bases.
@@ -602,7 +602,7 @@ namespace MildMayhem.Visuals
                     // by 32 canvas, with radius 13 around (16, 16) leaving a 3-unit margin. A
                     // newly added Kind still returns a Sprite rather than failing, and it is
                     // cached like the others.
-                    var p = new Px(32, 32); p.Ellipse(16, 16, 13, 13, Color.white);
+                    var p = new PixelCanvas(32, 32); p.Ellipse(16, 16, 13, 13, Color.white);
                     return p.ToSprite();
                 }
             }
