@@ -29,7 +29,7 @@ namespace MildMayhem.Visuals
         /// <summary>
         /// Card sounds, keyed "card:" plus the id, kept apart from the enum-keyed Clips.
         /// </summary>
-        private static readonly Dictionary<string, AudioClip> Clips2 = new Dictionary<string, AudioClip>();
+        private static readonly Dictionary<string, AudioClip> CardClips = new Dictionary<string, AudioClip>();
         private static readonly List<PendingClip> PendingClips = new List<PendingClip>();
         private static AudioSource[] pool;
         /// <summary>
@@ -98,10 +98,10 @@ namespace MildMayhem.Visuals
                 CueTimes[id] = Time.unscaledTime;
                 string key = "card:" + id;
                 // A null or destroyed clip is built again here on the next cue.
-                if (!Clips2.TryGetValue(key, out AudioClip clip) || clip == null)
+                if (!CardClips.TryGetValue(key, out AudioClip clip) || clip == null)
                 {
                     clip = CardSounds.Build(id, Rate);
-                    Clips2[key] = clip;
+                    CardClips[key] = clip;
                 }
                 if (clip == null) return;
                 float pan = 0f;
