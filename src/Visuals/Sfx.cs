@@ -300,7 +300,7 @@ namespace MildMayhem.Visuals
                         float rumble = lpf2 * 1.6f * Mathf.Exp(-t * 2.2f);
                         value = Mathf.Clamp(bodyTone * 1.10f * Mathf.Exp(-t * 2.6f) + body + sub + rumble * 0.6f, -1f, 1f);
                         // One soft limiter for everything above.
-                        value = (float)System.Math.Tanh((double)(value * 1.8f)) * 0.85f;
+                        value = (float)System.Math.Tanh(value * 1.8f) * 0.85f;
                         break;
                     case Snd.Crack:
                         value = noise * Mathf.Exp(-t * 30f)
@@ -345,7 +345,7 @@ namespace MildMayhem.Visuals
                         float beamChord = Saw(ph1) * 0.55f + Saw(ph2) * 0.2f;
                         float beamVibrato = Mathf.Sin(6.2831853f * 41f * t) * 0.7f;
                         float beamAir = noise * 0.35f * Mathf.Exp(-t * 18f) + lpf * 0.3f;
-                        value = (float)System.Math.Tanh((double)((beamChord + beamVibrato + beamAir) * 1.6f)) * sustain;
+                        value = (float)System.Math.Tanh((beamChord + beamVibrato + beamAir) * 1.6f) * sustain;
                         break;
                     case Snd.MeteorFall:
                         // A whistle falling from 2200 Hz to 300 Hz, under it the air it cuts.
@@ -359,7 +359,7 @@ namespace MildMayhem.Visuals
                         lpf += (noise - lpf) * 0.070f;
                         float firstHit = Mathf.Sin(6.2831853f * (75f - 45f * Mathf.Min(1f, t * 4f)) * t) * Mathf.Exp(-t * 5f);
                         float tail = (noise * 0.5f + lpf) * Mathf.Exp(-t * 7f) * (0.6f + 0.4f * Mathf.Sin(t * 90f));
-                        value = (float)System.Math.Tanh((double)((firstHit * 1.6f + tail * 1.2f + noise * Mathf.Exp(-t * 60f)) * 1.4f)) * 0.9f;
+                        value = (float)System.Math.Tanh((firstHit * 1.6f + tail * 1.2f + noise * Mathf.Exp(-t * 60f)) * 1.4f) * 0.9f;
                         break;
                     case Snd.Moo:
                         // Low sawtooth through a low-pass, slight vibrato; pitch falls over the call.
