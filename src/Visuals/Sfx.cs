@@ -233,7 +233,7 @@ namespace MildMayhem.Visuals
         }
 
         /// <summary>
-        /// Durations in seconds. The default gives Click, and any unlisted value, 0.1 s.
+        /// Durations in seconds. The default gives Tick, and any unlisted value, 0.1 s.
         /// </summary>
         private static float Len(Snd s)
         {
@@ -256,7 +256,7 @@ namespace MildMayhem.Visuals
                 case Snd.Buzz: return 0.5f;
                 case Snd.Chime: return 0.7f;
                 case Snd.Boing: return 0.45f;
-                default: return 0.1f;    // Click
+                default: return 0.1f;    // Tick
             }
         }
 
@@ -399,7 +399,7 @@ namespace MildMayhem.Visuals
                         ph1 += (180f + 380f * Mathf.Sin(Mathf.PI * Mathf.Min(1f, env * 1.6f))) / Rate;
                         value = Mathf.Sin(6.2831853f * ph1) * 0.6f * Mathf.Exp(-t * 7f);
                         break;
-                    default:    // Click
+                    default:    // Tick
                         value = Mathf.Sin(6.2831853f * 1200f * t) * Mathf.Exp(-t * 60f);
                         break;
                 }
