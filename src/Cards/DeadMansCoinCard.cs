@@ -16,7 +16,7 @@ namespace MildMayhem.Cards
         /// This equals the Mayhem default of 0.85, so it only makes a difference if Level is
         /// changed.
         /// </summary>
-        public override float OddsMultiplier => 0.85f;
+        public override float OddsMultiplier => Tuning.OddsMayhem;
         protected override CardThemeColor.CardThemeColorType Theme => CardThemeColor.CardThemeColorType.EvilPurple;
         protected override CardInfoStat[] StatList => new[] { Stat(true, "Revive chance", "50%"), Stat(true, "Revives per fight", "1") };
         public override void SetupCard(CardInfo cardInfo, Gun gun, ApplyCardStats cardStats, CharacterStatModifiers statModifiers, Block block)

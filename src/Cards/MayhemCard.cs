@@ -31,7 +31,7 @@ namespace MildMayhem.Cards
         /// Mild is 1, Wild 0.93, Mayhem 0.85. Subclasses may override the value directly, as two
         /// Mayhem cards do.
         /// </summary>
-        public virtual float OddsMultiplier => Level == Tier.Mild ? 1f : Level == Tier.Wild ? 0.93f : 0.85f;
+        public virtual float OddsMultiplier => Level == Tier.Mild ? Tuning.OddsStandard : Level == Tier.Wild ? Tuning.OddsWild : Tuning.OddsMayhem;
 
         protected override string GetTitle() => Title;
         protected override string GetDescription() => Desc;

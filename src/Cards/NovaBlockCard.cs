@@ -149,7 +149,7 @@ namespace MildMayhem.Cards
             "You get every card that is offered in this pick. All of them.";
 
         protected override Tier Level => Tier.Mayhem;
-        public override float OddsMultiplier => 0.7f;
+        public override float OddsMultiplier => Tuning.OddsTakeAll;
         protected override CardThemeColor.CardThemeColorType Theme => CardThemeColor.CardThemeColorType.MagicPink;
         protected override CardInfoStat[] StatList => new[]
         {
@@ -184,7 +184,7 @@ namespace MildMayhem.Cards
         protected override string Title => "Only Claude knows what's happening";
         protected override string Desc => "Nobody knows what this does. Possibly everything. Several things per second.";
         protected override Tier Level => Tier.Mayhem;
-        public override float OddsMultiplier => 0.75f;
+        public override float OddsMultiplier => Tuning.OddsJoke;
         protected override CardThemeColor.CardThemeColorType Theme => CardThemeColor.CardThemeColorType.MagicPink;
         protected override CardInfoStat[] StatList => new[]
         {
