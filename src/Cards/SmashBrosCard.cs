@@ -201,7 +201,7 @@ namespace MildMayhem.Cards
         protected override CardInfoStat[] StatList => new[]
         {
             Stat(true, "Meteors every 8s", "7"),
-            Stat(true, "Explosion damage", 22f.ToString("0") + "%")
+            Stat(true, "Explosion damage", Tuning.MeteorPct.ToString("0") + "%")
         };
 
         public override void SetupCard(CardInfo cardInfo, Gun gun, ApplyCardStats cardStats, CharacterStatModifiers statModifiers, Block block)
@@ -461,7 +461,7 @@ namespace MildMayhem.Cards
         protected override CardThemeColor.CardThemeColorType Theme => CardThemeColor.CardThemeColorType.NatureBrown;
         protected override CardInfoStat[] StatList => new[]
         {
-            Stat(true, "Cow damage every 11s", (0.27f * 2f * 100f).ToString("0") + "%")
+            Stat(true, "Cow damage every 11s", Tuning.CowPct.ToString("0") + "%")
         };
 
         public override void SetupCard(CardInfo cardInfo, Gun gun, ApplyCardStats cardStats, CharacterStatModifiers statModifiers, Block block)
