@@ -240,19 +240,19 @@ namespace MildMayhem.Effects
     public sealed class MmSentryGunEffect : MmTimedEffect
     {
         protected override float Interval { get { return 12f; } }
-        protected override void Fire() { CardActions.Send(1, Owner, null, Owner.transform.position.x, Owner.transform.position.y + 0.3f); }
+        protected override void Fire() { CardActions.Send(CardActions.Sentry, Owner, null, Owner.transform.position.x, Owner.transform.position.y + 0.3f); }
     }
 
     public sealed class MmFireOrbitEffect : MmTimedEffect
     {
         protected override float Interval { get { return 11f; } }
-        protected override void Fire() { CardActions.Send(2, Owner, null); }
+        protected override void Fire() { CardActions.Send(CardActions.Orbit, Owner, null); }
     }
 
     public sealed class MmVampireBatEffect : MmTimedEffect
     {
         protected override float Interval { get { return 8f; } }
-        protected override void Fire() { CardActions.Send(3, Owner, null); }
+        protected override void Fire() { CardActions.Send(CardActions.Bat, Owner, null); }
     }
 
     public sealed class MmMedicDropEffect : MmTimedEffect
@@ -267,7 +267,7 @@ namespace MildMayhem.Effects
             // The drop lands anywhere across the view, kept 3 units from each side edge, and
             // starts 1 unit above the top. The amount is 25 × Scale capped at 1.6, so at most 40.
             float x = Mathf.Lerp(v.xMin + 3f, v.xMax - 3f, (float)r.NextDouble());
-            CardActions.Send(4, Owner, null, x, v.yMax + 1f, 25f * Mathf.Min(Scale, 1.6f));
+            CardActions.Send(CardActions.Crate, Owner, null, x, v.yMax + 1f, 25f * Mathf.Min(Scale, 1.6f));
         }
     }
 
@@ -293,14 +293,14 @@ namespace MildMayhem.Effects
             Player t = GameApi.NearestEnemy(Owner, Owner.transform.position);
             // Skipped when there is no enemy. Scale is capped at 1.5 here, lower than the 1.6 used
             // elsewhere.
-            if (t != null) CardActions.Send(5, Owner, t, Mathf.Min(Scale, 1.5f));
+            if (t != null) CardActions.Send(CardActions.Freddy, Owner, t, Mathf.Min(Scale, 1.5f));
         }
     }
 
     public sealed class MmJustMonikaEffect : MmTimedEffect
     {
         protected override float Interval { get { return 10f; } }
-        protected override void Fire() { CardActions.Send(6, Owner, null); }
+        protected override void Fire() { CardActions.Send(CardActions.Monika, Owner, null); }
     }
 
     // Shooting

@@ -8,5 +8,5 @@ public sealed class MmMikuEffect : MmTimedEffect
     /// <summary>
     /// Sends card action 7 each interval; the third argument is always null.
     /// </summary>
-    protected override void Fire() => CardActions.Send(7, Owner, null);
+    protected override void Fire() => CardActions.Send(CardActions.Miku, Owner, null);
 }
