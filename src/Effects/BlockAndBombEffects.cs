@@ -197,7 +197,7 @@ public sealed class TimeBombEffect : MayhemEffect
         // Every client keeps the timer in step, but only the owner sends the event.
         if (!GameApi.IsOwner(Data)) return;
         var target = GameApi.NearestEnemy(Owner, Owner.transform.position);
-        if (target != null) Net.Event(3, Owner, target, 0, "3");
+        if (target != null) Net.Event(Net.EvBomb, Owner, target, 0, "3");
     }
 }
 

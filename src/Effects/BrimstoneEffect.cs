@@ -30,7 +30,7 @@ namespace MildMayhem.Effects
             // Scale is capped at 1.6. For example, Scale 2, synergy 1 and damage mult 1.5 give
             // 1.6·1·1.5 = 2.4.
             float sc = Mathf.Min(Scale, 1.6f) * Synergy.Mult(Owner, Theme.Fire, Theme.Multishot) * Pipeline.LastDamageMult;
-            Net.Event(6, Owner, null, ++pulses, Net.Join(sc));
+            Net.Event(Net.EvBrimstone, Owner, null, ++pulses, Net.Join(sc));
         }
     }
 

@@ -25,7 +25,7 @@ namespace MildMayhem.Effects
         public static void Send(int kind, Player owner, Player target, params float[] f)
         {
             // The floats are packed with Net.Join. Run reads them back in this same order as f.
-            Net.Event(8, owner, target, kind, Net.Join(f));
+            Net.Event(Net.EvCard, owner, target, kind, Net.Join(f));
         }
 
         // Spawns the object for the given kind.

@@ -40,7 +40,7 @@ public sealed class DuckRampageEffect : MayhemEffect
         var count = 4 + Mathf.Min(Stacks, 3) + Mathf.Min(Synergy.Extra(Owner, Theme.Swarm), 3);
         // The seed mixes the view id, the wave counter and the fight, so each throw differs but
         // matches on every client.
-        Net.Event(4, Owner, target, GameApi.ViewId(Data) * 4099 + ++wave * 977 + Fight * 13, count.ToString());
+        Net.Event(Net.EvDucks, Owner, target, GameApi.ViewId(Data) * 4099 + ++wave * 977 + Fight * 13, count.ToString());
     }
 
     public static void Spawn(Player owner, Player? target, int seed, float[] f)

@@ -12,23 +12,23 @@ namespace MildMayhem.Effects
     {
         public static void Init()
         {
-            Net.Register(1, (actor, target, seed, data) => MeteorFx.SpawnWave(actor, data));
-            Net.Register(2, (actor, target, seed, data) =>
+            Net.Register(Net.EvMeteors, (actor, target, seed, data) => MeteorFx.SpawnWave(actor, data));
+            Net.Register(Net.EvStrike, (actor, target, seed, data) =>
             {
                 float[] v = Net.Split(data);
                 // The mode is clamped to 0..3, and missing values fall back to 0.
                 StrikeFx.Create(actor, target, (StrikeFx.Mode)(v.Length > 0 ? Mathf.Clamp((int)v[0], 0, 3) : 0),
                     v.Length > 1 ? v[1] : 0f, v.Length > 2 ? (int)v[2] : 0);
             });
-            Net.Register(3, (actor, target, seed, data) =>
+            Net.Register(Net.EvBomb, (actor, target, seed, data) =>
             {
                 float[] v = Net.Split(data);
                 // A bomb needs a target. With no time given it uses 3.
                 if (target != null) BombFx.Attach(actor, target, v.Length > 0 ? v[0] : 3f);
             });
-            Net.Register(4, (actor, target, seed, data) => DuckRampageEffect.Spawn(actor, target, seed, Net.Split(data)));
-            Net.Register(8, (actor, target, seed, data) => CardActions.Run(seed, actor, target, Net.Split(data)));
-            Net.Register(6, (actor, target, seed, data) => BrimstoneBeam.Fire(actor, Net.Split(data)));
+            Net.Register(Net.EvDucks, (actor, target, seed, data) => DuckRampageEffect.Spawn(actor, target, seed, Net.Split(data)));
+            Net.Register(Net.EvCard, (actor, target, seed, data) => CardActions.Run(seed, actor, target, Net.Split(data)));
+            Net.Register(Net.EvBrimstone, (actor, target, seed, data) => BrimstoneBeam.Fire(actor, Net.Split(data)));
         }
     }
 
@@ -138,7 +138,7 @@ namespace MildMayhem.Effects
                 float delay = i * (style == 1 ? 0.06f : 0.14f) + (float)rng.NextDouble() * 0.12f;
                 v.Add(start); v.Add(view.yMax + 3f); v.Add(x); v.Add(ground); v.Add(delay);
             }
-            Net.Event(1, owner, null, seed, Net.Join(v.ToArray()));
+            Net.Event(Net.EvMeteors, owner, null, seed, Net.Join(v.ToArray()));
         }
 
         // A row of bombs centred on one enemy. They fall straight down, one
@@ -157,7 +157,7 @@ namespace MildMayhem.Effects
                 float ground = GameApi.GroundY(new Vector2(x, at.y + 0.8f), 40f);
                 v.Add(x); v.Add(view.yMax + 3f); v.Add(x); v.Add(ground); v.Add(i * 0.2f);
             }
-            Net.Event(1, owner, enemy, seed, Net.Join(v.ToArray()));
+            Net.Event(Net.EvMeteors, owner, enemy, seed, Net.Join(v.ToArray()));
         }
 
         private static void Create(Player owner, int style, Vector3 start, Vector3 target, float delay)

@@ -29,7 +29,7 @@ namespace MildMayhem.Effects
             // The spawn spot stays 3 units inside each side of the view and 1 unit above its top.
             float x = UnityEngine.Mathf.Lerp(view.xMin + 3f, view.xMax - 3f, (float)Rand.Make(seed).NextDouble());
             // The heal is 30 times Scale, with Scale capped at 1.6, so at most 48.
-            Net.Event(5, Owner, null, wave, Net.Join(x, view.yMax + 1f, 30f * UnityEngine.Mathf.Min(Scale, 1.6f)));
+            Net.Event(Net.EvPizza, Owner, null, wave, Net.Join(x, view.yMax + 1f, 30f * UnityEngine.Mathf.Min(Scale, 1.6f)));
 
             Fx.Pop(Owner.transform.position + Vector3.up * 1.6f, "DELIVERY!", new Color(1f, 0.85f, 0.4f));
         }
