@@ -226,8 +226,8 @@ public sealed class Bolt : MonoBehaviour
                     // 0.85 is subtracted from the distance as body allowance. For example,
                     // distance 2.5 with splash 2 gives 1.65, which is a hit.
                     bool hit = p == direct || (splash > 0f && Mathf.Max(0f,
-                        ((Vector2)p.transform.position - (Vector2)point).magnitude - 0.85f) <= splash);
-                    if (hit) GameApi.DamagePlayer(p, damage * 1f, vel, owner);
+                        ((Vector2)p.transform.position - (Vector2)point).magnitude - Tuning.BodyRadius) <= splash);
+                    if (hit) GameApi.DamagePlayer(p, damage * Tuning.RawDamage, vel, owner);
                 }
             }
             else if (splash > 0f || direct != null)

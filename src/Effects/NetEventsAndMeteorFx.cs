@@ -62,7 +62,7 @@ namespace MildMayhem.Effects
         /// </summary>
         private static readonly Style[] Styles =
         {
-            new Style { Kind = Kind.Meteor, Tint = Color.white, Size = 2.6f, Speed = 30f, Radius = 3.9f, Pct = 22f, Knock = 17f, Power = 1.3f, Cue = "sky_is_falling" },
+            new Style { Kind = Kind.Meteor, Tint = Color.white, Size = 2.6f, Speed = 30f, Radius = 3.9f, Pct = Tuning.MeteorPct, Knock = 17f, Power = 1.3f, Cue = "sky_is_falling" },
             new Style { Kind = Kind.Dot, Tint = new Color(0.8f, 0.95f, 1f), Size = 1.1f, Speed = 34f, Radius = 1.9f, Pct = 5f, Knock = 7f, Power = 0.5f, Cue = "hailstorm" },
             new Style { Kind = Kind.Bomb, Tint = Color.white, Size = 1.9f, Speed = 26f, Radius = 2.9f, Pct = 11f, Knock = 13f, Power = 0.9f, Cue = "air_strike" },
             new Style { Kind = Kind.Drop, Tint = new Color(0.55f, 1f, 0.3f), Size = 1.7f, Speed = 24f, Radius = 2.3f, Pct = 3f, Knock = 3f, Power = 0.6f, Poison = true, Cue = "toxic_rain" },
@@ -241,7 +241,7 @@ namespace MildMayhem.Effects
             // into the blast.
             if (s.Poison && GameApi.IsMine(owner))
                 foreach (Player p in GameApi.Players())
-                    if (GameApi.IsEnemy(owner, p) && Vector2.Distance(p.transform.position, at) - 0.85f <= s.Radius)
+                    if (GameApi.IsEnemy(owner, p) && Vector2.Distance(p.transform.position, at) - Tuning.BodyRadius <= s.Radius)
                         PoisonDot.Apply(owner, p, 8f * reach, 3f);
             Kill();
         }

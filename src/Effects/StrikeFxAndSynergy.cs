@@ -57,7 +57,7 @@ namespace MildMayhem.Effects
             else
             {
                 // Cow tuning: the slowest fall, but the heaviest damage and knockback.
-                f.delay = 1.3f; f.lockAt = 0.85f; f.damage = 54f; f.radius = 3.9f; f.knock = 19f;
+                f.delay = 1.3f; f.lockAt = 0.85f; f.damage = Tuning.CowPct; f.radius = 3.9f; f.knock = 19f;
             }
             // The telegraph spans about twice the blast radius and lasts exactly until impact.
             f.marker = Vfx.Telegraph(f.spot, mode == Mode.Lightning || mode == Mode.Sun ? Yellow : Red, f.radius * 2.1f, f.delay);
