@@ -134,7 +134,7 @@ namespace MildMayhem.Effects
             Vector2 n = new Vector2(-d.y, d.x);
             if (outer != null)
             {
-                Shape(outer, from, end, n, 2.6f * envelope * flicker, 0.55f, Width);
+                Shape(outer, from, end, n, 2.6f * envelope * flicker, 0.55f, 1.3f);
                 Shape(mid, from, end, n, 1.5f * envelope * flicker, 0.3f, 1.6f);
                 Shape(core, from, end, n, 0.55f * envelope, 0.07f, 2f);
             }

@@ -46,7 +46,7 @@ namespace MildMayhem.Effects
         {
             // Each block restarts the 3 s window rather than adding to it.
             until = Time.time + Window;
-            Vfx.Ring(Owner.transform.position, new Color(0.5f, DamageBonus, 1f, 0.9f), 3.5f, 0.4f);
+            Vfx.Ring(Owner.transform.position, new Color(0.5f, 0.8f, 1f, 0.9f), 3.5f, 0.4f);
         }
 
         void Mod(ShotContext c)
@@ -56,7 +56,7 @@ namespace MildMayhem.Effects
             // Scale is capped at 1.5, so the cap gives ×2.2 before synergy.
             c.DamageMult *= 1f + DamageBonus * Mathf.Min(Scale, 1.5f) * Synergy.Mult(Owner, Theme.Guard);
             // The speed gain is a flat ×1.3 and does not scale with Scale or synergy.
-            c.SpeedMult *= 1.3f;
+            c.SpeedMult *= 1f + SpeedBonus;
 
             var cyan = new Color(0.6f, 0.85f, 1f);
             Vfx.Skin(c.Bullet, Kind.Bolt, cyan, 1.4f,
@@ -64,7 +64,7 @@ namespace MildMayhem.Effects
                 burstKind: Kind.Star, burstCount: 4);
 
             // FirstInVolley limits the muzzle ring to once per volley.
-            if (c.FirstInVolley) Vfx.Ring(Pipeline.GunPosition, cyan, 3f, SpeedBonus);
+            if (c.FirstInVolley) Vfx.Ring(Pipeline.GunPosition, cyan, 3f, 0.3f);
         }
 
         /// <summary>

@@ -474,7 +474,7 @@ namespace MildMayhem.Effects
             if (Dead || speed / RefSpeed < 0.35f || Time.time < dust) return;
             dust = Time.time + 0.12f;
             Visuals.Vfx.Burst(Owner.transform.position + Vector3.down * 0.9f, Visuals.Kind.Puff,
-                new Color(1f, 0.85f, 0.6f, 0.5f), 1, 2f, MaxBonus, 0.7f, 0f);
+                new Color(1f, 0.85f, 0.6f, 0.5f), 1, 2f, 0.4f, 0.7f, 0f);
         }
 
         void Mod(ShotContext c)
@@ -484,8 +484,8 @@ namespace MildMayhem.Effects
             // counts up to 1.6.
             c.DamageMult *= 1f + flare * MaxBonus * Mathf.Min(Scale, 1.6f) * Synergy.Mult(Owner, Theme.Mobility);
             if (flare > 0.2f)
-                Visuals.Vfx.Skin(c.Bullet, Visuals.Kind.Flame, new Color(1f, 0.7f, MaxBonus), 0.5f + 0.7f * flare,
-                    0f, 90f, Visuals.Kind.Dot, null, MaxBonus, Visuals.Kind.Star, null, 3, true, false);
+                Visuals.Vfx.Skin(c.Bullet, Visuals.Kind.Flame, new Color(1f, 0.7f, 0.4f), 0.5f + 0.7f * flare,
+                    0f, 90f, Visuals.Kind.Dot, null, 0.4f, Visuals.Kind.Star, null, 3, true, false);
         }
     }
 
@@ -593,7 +593,7 @@ namespace MildMayhem.Effects
             }
             var c = Owner.transform.position;
             Visuals.Vfx.Ring(c, new Color(1f, 0.2f, 0.2f, 0.9f), 5f, 0.5f);
-            Visuals.Vfx.Burst(c, Visuals.Kind.Star, new Color(1f, Threshold, Threshold), 8, 7f, 0.5f, 0.7f, 0f);
+            Visuals.Vfx.Burst(c, Visuals.Kind.Star, new Color(1f, 0.3f, 0.3f), 8, 7f, 0.5f, 0.7f, 0f);
             Fx.Pop(c + Vector3.up * 1.6f, "PANIC!", Color.red);
             Visuals.Sfx.Cue("panic_button", Owner.transform.position);
         }
