@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace MildMayhem.Effects
 {
-    // See EFFECTS.md: each volley has a 12.5% chance per stack (more with Luck, capped at 36%)
+    // Each volley has a 12.5% chance per stack (more with Luck, capped at 36%)
     // to be LUCKY: its bullets deal x2.2 damage and wear a golden clover skin.
     public sealed class CloverEffect : MayhemEffect
     {

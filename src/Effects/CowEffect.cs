@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace MildMayhem.Effects
 {
-    // See EFFECTS.md: every 14 s a cow falls from the sky onto the nearest enemy.
+    // Every 14 s a cow falls from the sky onto the nearest enemy.
     public sealed class CowEffect : MayhemEffect
     {
         private const float Interval = 14f;

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace MildMayhem.Effects
 {
-    // See EFFECTS.md. A coin is thrown when the fight starts. On heads the player is given one
+    // A coin is thrown when the fight starts. On heads the player is given one
     // extra respawn for the fight, which is taken back when the round or battle ends. If the
     // game does not revive the player on its own shortly after they fall, the revive is done
     // by hand. On tails the coin only shows its flip when the player dies.

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace MildMayhem.Effects
 {
-    // See EFFECTS.md. Each projectile is RECORDED while it flies and replayed later,
+    // Each projectile is RECORDED while it flies and replayed later,
     // after a delay, as a damaging decoy.
     public sealed class EchoEffect : MayhemEffect
     {

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace MildMayhem.Effects
 {
-    // See EFFECTS.md: shots are snowballs wearing a frosted halo; SnowballBullet carries
+    // Shots are snowballs wearing a frosted halo; SnowballBullet carries
     // the effect, scaled with the stacks.
     public sealed class SnowballEffect : MayhemEffect
     {
