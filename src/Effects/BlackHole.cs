@@ -48,10 +48,10 @@ namespace MildMayhem.Effects
                 // explosion.
                 if (GameApi.IsMine(owner))
                 {
-                    float newE = Synergy.Mult(owner, Theme.Explosive);
+                    float explosive = Synergy.Mult(owner, Theme.Explosive);
                     // Radius grows with the square root of the multiplier and damage grows
                     // linearly: at 4, radius 6.4 and damage 48.
-                    Combat.Blast(owner, center, DamageRadius * Mathf.Sqrt(newE), 12f * newE, 6f, .7f);
+                    Combat.Blast(owner, center, DamageRadius * Mathf.Sqrt(explosive), 12f * explosive, 6f, .7f);
                 }
                 Destroy(gameObject);
                 return;
