@@ -29,8 +29,8 @@ namespace MildMayhem.Effects
             if (Dead || !GameApi.IsOwner(Data)) return;
             // Scale is capped at 1.6. For example, Scale 2, synergy 1 and damage mult 1.5 give
             // 1.6·1·1.5 = 2.4.
-            float sc = Mathf.Min(Scale, 1.6f) * Synergy.Mult(Owner, Theme.Fire, Theme.Multishot) * Pipeline.LastDamageMult;
-            Net.Event(Net.EvBrimstone, Owner, null, ++pulses, Net.Join(sc));
+            float power = Mathf.Min(Scale, 1.6f) * Synergy.Mult(Owner, Theme.Fire, Theme.Multishot) * Pipeline.LastDamageMult;
+            Net.Event(Net.EvBrimstone, Owner, null, ++pulses, Net.Join(power));
         }
     }
 
@@ -127,8 +127,8 @@ namespace MildMayhem.Effects
             Vector3 from = Muzzle();
             Vector2 d = Aim();
             // The beam stops at the first obstruction, and never goes beyond 45 u.
-            float L = Mathf.Min(Range, GameApi.FreeDistance(from, d, Range));
-            Vector3 end = from + (Vector3)(d * L);
+            float length = Mathf.Min(Range, GameApi.FreeDistance(from, d, Range));
+            Vector3 end = from + (Vector3)(d * length);
             // Flicker ranges from 0.74 to 1.26. The core omits it so it stays steady.
             float flicker = 1f + 0.18f * Mathf.Sin(age * 38f) + 0.08f * Mathf.Sin(age * 91f);
             Vector2 n = new Vector2(-d.y, d.x);
@@ -145,7 +145,7 @@ namespace MildMayhem.Effects
                 spark = 0.04f;
                 Visuals.Vfx.Burst(end, Visuals.Kind.Star, new Color(1f, 0.6f, 0.4f), 2, 9f, 0.35f, 0.5f, 10f);
                 Visuals.Vfx.Burst(end, Visuals.Kind.Flame, Color.white, 1, 4f, 0.35f, 1.1f, -2f);
-                Visuals.Vfx.Burst(from + (Vector3)(d * Random.Range(0f, L)), Visuals.Kind.Dot, Blood, 1, 3f, 0.3f, 0.35f, 0f);
+                Visuals.Vfx.Burst(from + (Vector3)(d * Random.Range(0f, length)), Visuals.Kind.Dot, Blood, 1, 3f, 0.3f, 0.35f, 0f);
                 Visuals.Vfx.Burst(from, Visuals.Kind.Drop, Blood, 1, 6f, 0.3f, 0.45f, 4f);
             }
             nextSound -= dt;
