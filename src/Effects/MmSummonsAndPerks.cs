@@ -9,8 +9,8 @@ namespace MildMayhem.Effects
         Player owner; float heal, age; Vector3 vel; bool landed;
         public static void Create(Player owner, Vector3 pos, float heal)
         {
-            var gameObject = Vfx.Spawn(pos, Kind.Crate, Color.white, 1.6f, 271);
-            var c = gameObject.AddComponent<MmCrate>();
+            var go = Vfx.Spawn(pos, Kind.Crate, Color.white, 1.6f, 271);
+            var c = go.AddComponent<MmCrate>();
             c.owner = owner; c.heal = heal;
             Sfx.Cue("medic_drop", pos, 0.4f);
         }
@@ -317,9 +317,8 @@ namespace MildMayhem.Effects
         protected override void OnBattleStart()
         {
             BattleStart = Time.time;
-            var gap = Multiplier();
             // A multiplier above 1 means the enemy holds more cards.
-            if (gap > 1f)
+            if (Multiplier() > 1f)
             {
                 Fx.Pop(Owner.transform.position + Vector3.up * 1.6f, "UNDERDOG", new Color(1f, 0.85f, 0.3f));
                 Sfx.Cue("underdog", Owner.transform.position, 0.45f);

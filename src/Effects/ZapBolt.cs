@@ -48,9 +48,9 @@ namespace MildMayhem.Effects
 
         private LineRenderer Line(Color c, float width, int order)
         {
-            var gameObject = new GameObject("mm_zap_line");
-            gameObject.transform.SetParent(transform, false);
-            var lr = gameObject.AddComponent<LineRenderer>();
+            var go = new GameObject("mm_zap_line");
+            go.transform.SetParent(transform, false);
+            var lr = go.AddComponent<LineRenderer>();
             lr.material = BeamMat.Get();
             lr.useWorldSpace = true;
             lr.positionCount = Points;
