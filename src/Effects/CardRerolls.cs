@@ -66,8 +66,8 @@ namespace MildMayhem.Effects
             // Requests made while a run is in progress are dropped, not deferred, so the job list
             // cannot grow while Process drains it.
             if (who == null || busy) return;
-            var dude = who.GetComponent<CharacterData>();
-            var key = kind + ":" + GameApi.ViewId(dude);
+            var data = who.GetComponent<CharacterData>();
+            var key = kind + ":" + GameApi.ViewId(data);
             // Add returns false for a key already used, so a repeat of the same kind for the same
             // player is ignored.
             if (!Done.Add(key))
@@ -100,8 +100,8 @@ namespace MildMayhem.Effects
         public static void QueueTakeAll(Player who)
         {
             if (who == null || busy) return;
-            var dude = who.GetComponent<CharacterData>();
-            if (!Done.Add("TakeAll:" + GameApi.ViewId(dude))) return; // one shot per game
+            var data = who.GetComponent<CharacterData>();
+            if (!Done.Add("TakeAll:" + GameApi.ViewId(data))) return; // one shot per game
 
             // The offer is read when the job is queued, not later when it runs after the delay in
             // Process.
@@ -280,7 +280,7 @@ namespace MildMayhem.Effects
         }
 
         // Mild, Wild, Mayhem
-        internal static int Class(CardInfo.Rarity r)
+        internal static int Band(CardInfo.Rarity r)
         {
             // Returns band 0 to 2, or -1 for any other rarity. Custom rarities named Mild, Wild
             // and Mayhem share the bands of the built-in ones.
@@ -327,7 +327,7 @@ namespace MildMayhem.Effects
                 if (IsProtected(c)) continue;
                 // A same-band reroll keeps the old card's band. Otherwise any card in bands 0 to 2
                 // qualifies.
-                if (sameRarity ? Class(c.rarity) != Class(old.rarity) : Class(c.rarity) < 0) continue;
+                if (sameRarity ? Band(c.rarity) != Band(old.rarity) : Band(c.rarity) < 0) continue;
                 // A card that disallows copies is skipped if the original hand or an earlier
                 // replacement already holds it.
                 if (!c.allowMultiple && (final.Contains(c) || hand.Contains(c))) continue;
@@ -355,11 +355,11 @@ namespace MildMayhem.Effects
         private static Plan BuildPlan(Player p, List<CardInfo> pool, bool sameRarity, int seed)
         {
             var plan = new Plan { Player = p };
-            var dude = p.GetComponent<CharacterData>();
+            var data = p.GetComponent<CharacterData>();
             // Returns an empty plan with Changed false, so the hand is left alone.
-            if (dude == null || dude.currentCards == null) return plan;
+            if (data == null || data.currentCards == null) return plan;
             var hand = new List<CardInfo>();
-            foreach (var c in dude.currentCards) if (c != null) hand.Add(c);
+            foreach (var c in data.currentCards) if (c != null) hand.Add(c);
             // Picks draw from this stream in hand order, so the same hand and seed give the same
             // picks everywhere.
             var rng = Rand.Make(seed);
@@ -436,11 +436,11 @@ namespace MildMayhem.Effects
 
         private static void RunTakeAll(Job job, List<CardInfo> pool)
         {
-            var dude = job.Who.GetComponent<CharacterData>();
-            if (dude == null || dude.currentCards == null || job.Names == null) return;
+            var data = job.Who.GetComponent<CharacterData>();
+            if (data == null || data.currentCards == null || job.Names == null) return;
             // Final starts as the current hand, and taken cards are appended to it.
             var plan = new Plan { Player = job.Who, Changed = true };
-            foreach (var c in dude.currentCards) if (c != null) { plan.Old.Add(c); plan.Final.Add(c); }
+            foreach (var c in data.currentCards) if (c != null) { plan.Old.Add(c); plan.Final.Add(c); }
 
             int taken = 0;
             foreach (var name in job.Names)
