@@ -50,8 +50,7 @@ namespace MildMayhem.Effects
             // No grant on tails, when the respawn field can't be reached, or when the player is
             // already down at arming.
             if (!heads || !GameApi.HasRespawnField || Down) return;
-            int cur = GameApi.GetRespawns(Data.stats);
-            grantedValue = cur + 1;
+            grantedValue = GameApi.GetRespawns(Data.stats) + 1;
             GameApi.SetRespawns(Data.stats, grantedValue);
             granted = true;
         }
