@@ -65,12 +65,12 @@ namespace MildMayhem.Effects
             float a = UnityEngine.Random.Range(-14f, 14f) * Mathf.Deg2Rad;
             float c = Mathf.Cos(a), s = Mathf.Sin(a);
             Vector2 d = new Vector2(aim.x * c - aim.y * s, aim.x * s + aim.y * c);
-            float wait = 1f + UnityEngine.Random.value * 0.6f;
+            float size = 1f + UnityEngine.Random.value * 0.6f;
             // Scale is capped at 1.8. With Scale 2, campfire and a Fire multiplier of 1, damage is
             // 2.5 × 1.8 × 1.3 = 5.85.
             Bolt.Spawn(Owner, Pipeline.GunPosition, d * 11f,
                 2.5f * Mathf.Min(Scale, 1.8f) * Synergy.Mult(Owner, Theme.Fire) * (Synergy.Has(Owner, "campfire") ? 1.3f : 1f),
-                0.55f, Kind.Flame, Color.white, wait, 0f, 0.9f, 0.1f, 0f, 90f, true, 0f);
+                0.55f, Kind.Flame, Color.white, size, 0f, 0.9f, 0.1f, 0f, 90f, true, 0f);
         }
     }
 }
