@@ -38,8 +38,8 @@ namespace MildMayhem.Effects
             ready = Time.time + Cooldown;
             // The seed mixes view id, volley count and fight, so machines that agree on all three
             // get the same fan.
-            int shotIndex = GameApi.ViewId(Data) * 4513 + ++volley * 1013 + Fight * 17;
-            System.Random r = Rand.Make(shotIndex);
+            int seed = GameApi.ViewId(Data) * 4513 + ++volley * 1013 + Fight * 17;
+            System.Random r = Rand.Make(seed);
             // 1 stack gives 3 shots; 3 or more stacks give the maximum of 5.
             int n = 2 + Mathf.Min(Stacks, 3);
             float mult = Synergy.Mult(Owner, Theme.Explosive);
