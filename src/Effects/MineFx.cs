@@ -70,12 +70,12 @@ public sealed class MineFx : MonoBehaviour
     {
         done = true;
         var pos = transform.position;
-        float x = Synergy.Mult(owner, Theme.Explosive);
+        float mult = Synergy.Mult(owner, Theme.Explosive);
         Vfx.Explosion(pos, 3.2f, 1f, true);
         Fx.Pop(pos + Vector3.up * 1.6f, "CLICK... BOOM", new Color(1f, 0.7f, 0.3f));
         // Radius grows with the square root of the multiplier and damage grows linearly. For
-        // example, x = 4 gives radius 6.8 and damage 96.
-        Combat.Blast(owner, pos, 3.4f * Mathf.Sqrt(x), 24f * x, 10f, 0.6f, null);
+        // example, mult = 4 gives radius 6.8 and damage 96.
+        Combat.Blast(owner, pos, 3.4f * Mathf.Sqrt(mult), 24f * mult, 10f, 0.6f, null);
         Destroy(gameObject);
     }
 }
