@@ -36,7 +36,7 @@ namespace MildMayhem.Effects
             // Up to three echoes per projectile, starting 0.35, 0.70 and 1.05 s behind it.
             int delays = Mathf.Min(Stacks, 3);
             foreach (PathRecorder rec in volley)
-                if (!(rec == null))
+                if (rec != null)
                     for (int d = 1; d <= delays; d++)
                         EchoReplay.Create(Owner, rec, 0.35f * d);
             volley.Clear();
