@@ -27,8 +27,8 @@ namespace MildMayhem.Effects
         /// <summary>
         /// Clamp bounds: damage 0.1 to 2.2 and speed 0.5 to 1.5.
         /// </summary>
-        public const float MaxDamageMult = 2.2f;
-        public const float MaxSpeedMult = 1.5f;
+        public const float MaxDamageMult = Tuning.MaxBulletDamage;
+        public const float MaxSpeedMult = Tuning.MaxBulletSpeed;
 
         private Vector2 volleyDir = Vector2.right;
         private Vector3 volleyOrigin;
