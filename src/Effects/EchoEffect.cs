@@ -45,8 +45,8 @@ namespace MildMayhem.Effects
 
     public sealed class PathData
     {
-        public readonly List<float> T = new List<float>();
-        public readonly List<Vector2> P = new List<Vector2>();
+        public readonly List<float> Times = new List<float>();
+        public readonly List<Vector2> Positions = new List<Vector2>();
         public float Start;
         public bool Ended;
         public float Damage = 20f;
@@ -59,27 +59,27 @@ namespace MildMayhem.Effects
         /// <summary>
         /// Times are relative to Start, so the last sample time is the path length in seconds.
         /// </summary>
-        public float Duration => T.Count == 0 ? 0f : T[T.Count - 1];
+        public float Duration => Times.Count == 0 ? 0f : Times[Times.Count - 1];
 
         /// <summary>
-        /// T and P must be the same length and T must be ascending. Times outside the samples clamp
-        /// to the ends. Example: T = {0, 0.1}, P = {(0,0), (2,0)}, t = 0.05 gives (1,0).
+        /// Times and Positions must match in length, and Times must ascend. Times outside the samples
+        /// clamp to the ends. Example: Times = {0, 0.1}, Positions = {(0,0), (2,0)}, t = 0.05 gives (1,0).
         /// </summary>
         public Vector2 At(float t)
         {
-            if (P.Count == 0) return Vector2.zero;
-            if (t <= T[0]) return P[0];
-            if (t >= T[T.Count - 1]) return P[P.Count - 1];
-            int lo = 0, hi = T.Count - 1;
+            if (Positions.Count == 0) return Vector2.zero;
+            if (t <= Times[0]) return Positions[0];
+            if (t >= Times[Times.Count - 1]) return Positions[Positions.Count - 1];
+            int lo = 0, hi = Times.Count - 1;
             while (hi - lo > 1)
             {
                 int m = (lo + hi) / 2;
-                if (T[m] <= t) lo = m; else hi = m;
+                if (Times[m] <= t) lo = m; else hi = m;
             }
             // Two samples can share a time, for example from LateUpdate and OnDestroy in the same
             // frame. The floor keeps that from dividing by zero.
-            float a = (t - T[lo]) / Mathf.Max(1e-4f, T[hi] - T[lo]);
-            return Vector2.Lerp(P[lo], P[hi], a);
+            float a = (t - Times[lo]) / Mathf.Max(1e-4f, Times[hi] - Times[lo]);
+            return Vector2.Lerp(Positions[lo], Positions[hi], a);
         }
     }
 
@@ -102,7 +102,7 @@ namespace MildMayhem.Effects
             // Recording stops after 9 s, which also caps how long an echo can run.
             if (t > 9f) { Data.Ended = true; return; }
             // Damage and appearance are read once, on the first sample.
-            if (Data.T.Count == 0)
+            if (Data.Times.Count == 0)
             {
                 ProjectileHit hit = GetComponentInChildren<ProjectileHit>();
                 if (hit != null) Data.Damage = hit.damage;
@@ -110,8 +110,8 @@ namespace MildMayhem.Effects
                 if (sr != null) { Data.Sprite = sr.sprite; Data.Color = sr.color; Data.Scale = sr.transform.lossyScale; }
                 Data.Zap = GetComponent<ZapMark>() != null;
             }
-            Data.T.Add(t);
-            Data.P.Add(transform.position);
+            Data.Times.Add(t);
+            Data.Positions.Add(transform.position);
         }
 
         private SpriteRenderer FirstVisible()
@@ -129,8 +129,8 @@ namespace MildMayhem.Effects
             Data.Ended = true;
             // The last sample is the point of destruction, so the replay ends where the bullet
             // did.
-            Data.T.Add(Time.time - Data.Start);
-            Data.P.Add(transform.position);
+            Data.Times.Add(Time.time - Data.Start);
+            Data.Positions.Add(transform.position);
         }
     }
 
@@ -169,7 +169,7 @@ namespace MildMayhem.Effects
             // growing, At holds the echo at the latest sample.
             float t = Time.time - path.Start - delay;
             if (t < 0f) return;
-            if (path.T.Count == 0) return;
+            if (path.Times.Count == 0) return;
             if (!started)
             {
                 started = true;
