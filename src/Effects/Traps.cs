@@ -158,15 +158,15 @@ namespace MildMayhem.Effects
                 foreach (Player p in GameApi.Players())
                 {
                     if (!GameApi.IsEnemy(owner, p)) continue;
-                    Vector2 fromRaw = p.transform.position - at;
+                    Vector2 away = p.transform.position - at;
                     // The blast reach of 3.3 is wider than the 2.1 trigger, so enemies near the
                     // one who set it off are hit too.
-                    if (fromRaw.magnitude > 3.3f) continue;
+                    if (away.magnitude > 3.3f) continue;
                     // Half the enemy's max health, not scaled to the owner.
                     float dmg = 0.5f * GameApi.MaxHealthOf(p);
-                    GameApi.DamagePlayer(p, dmg, fromRaw, owner);
+                    GameApi.DamagePlayer(p, dmg, away, owner);
                     // Knocked away from the blast and slightly upward.
-                    Net.Knock(p, (fromRaw.normalized + Vector2.up * 0.4f).normalized * 12f, null);
+                    Net.Knock(p, (away.normalized + Vector2.up * 0.4f).normalized * 12f, null);
                 }
             Destroy(gameObject);
         }
